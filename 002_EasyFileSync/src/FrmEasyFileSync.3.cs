@@ -1,0 +1,918 @@
+using System;
+using System.Data;
+using System.Drawing;
+using System.Text;
+using System.Windows.Forms;
+using Microsoft.Win32;
+using System.Collections.Generic;
+using System.IO;
+using System.Management;
+
+namespace EasyFileSync
+{
+	public partial class FrmEasyFileSync : System.Windows.Forms.Form
+	{
+        private void SyncNowFromLocalToFtp2()
+        {
+            // The log folder sits under the user's Personal folder and is created on first use, so
+            // the FileStream below can open its file.
+            string dirLog = GlobalFunctions.GetEnvironmentFolder(Environment.SpecialFolder.Personal.ToString()) + "\\EasyFileSync\\log";
+            if (!Directory.Exists(dirLog))
+            {
+                Directory.CreateDirectory(dirLog);
+            }
+             
+            // The name joins the task index and the start time to the second, e.g.
+            // "log3-240115093012.html". Two runs of the same task within one second get the same
+            // name, and FileMode.Create then overwrites the first log.
+            string logFileName = GlobalFunctions.GetEnvironmentFolder(Environment.SpecialFolder.Personal.ToString()) + string.Format("\\EasyFileSync\\log\\log{0}-{1:yyMMddHHmmss}.html", GlobalFunctions.syncTaskIndex, System.DateTime.Now);
+            FileStream f = new FileStream(logFileName, FileMode.Create, FileAccess.Write);
+
+            StringBuilder s = new StringBuilder();
+
+            // The header is written before any row, and logTableEnd is written after the last one,
+            // so the HTML stays well formed as long as the loop finishes.
+            Byte[] TINFO = System.Text.Encoding.UTF8.GetBytes(logHeader());            
+            f.Write(TINFO, 0, TINFO.Length);
+            
+            string from = GlobalFunctions.currentSyncTask.FromFolder;
+            string to = GlobalFunctions.currentSyncTask.ToFolder;
+            string lastDirName = "";
+            List<string> dirNameList = new List<string>();
+            short dirLevel0 = 0;
+            string innerTemplate = "<td> <span style='padding-left:@widthpx;'> @fileName </span> </td>";
+            string innerTemplateReplaced = "";
+
+
+            // Rows are handled in table order, and the order is what matters. Each file row uses
+            // the "from" and "to" paths left by the last directory row before it. The scan must
+            // therefore add a folder's row before that folder's own files and subfolders.
+            for (int i = 0; i < GlobalFunctions.syncFileTable.Rows.Count; i++)
+            {
+                // DoEvents keeps the form painting during a long run. It also lets UI events,
+                // including a second click, run inside this loop.
+                System.Windows.Forms.Application.DoEvents();
+                if ((Char)GlobalFunctions.syncFileTable.Rows[i]["isDir"] == 'Y')
+                {
+                    // When the list length equals this row's level, the directory is one level
+                    // below the current path. Its name is appended, and both full paths are
+                    // rebuilt from the task roots.
+                    if (dirNameList.Count == (short)GlobalFunctions.syncFileTable.Rows[i]["dirLevel"])
+                    {
+                        lastDirName = GlobalFunctions.syncFileTable.Rows[i]["pureFileName"].ToString();
+                        dirNameList.Add(GlobalFunctions.syncFileTable.Rows[i]["pureFileName"].ToString());
+                        to = GlobalFunctions.currentSyncTask.ToFolder;
+                        from = GlobalFunctions.currentSyncTask.FromFolder;
+                        for (int j = 0; j < dirNameList.Count; j++)
+                        {
+                            // For example, the roots "D:\src" and "E:\dst" with the list {"a","b"}
+                            // give "D:\src\a\b" and "E:\dst\a\b".
+                            to = to + "\\" + dirNameList[j];
+                            from = from + "\\" + dirNameList[j];
+                        }
+                        // found is false only when the folder is missing at the target, so it is
+                        // created there before its files are copied into it.
+                        if (!(bool)GlobalFunctions.syncFileTable.Rows[i]["found"])
+                        {
+                            Directory.CreateDirectory(to);
+                            GlobalFunctions.syncFileTable.Rows[i]["Synced"] = "Folder Created";
+                            GlobalFunctions.syncFileTable.Rows[i].AcceptChanges();
+                        }
+                        // A folder is removed only when it is marked missing at the source and the
+                        // task allows deletes. Directory.Delete without recursion throws on a
+                        // folder that is not empty, and that case is recorded as "Not Deleted".
+                        if ((Char)GlobalFunctions.syncFileTable.Rows[i]["notExisted"] == 'Y' && GlobalFunctions.currentSyncTask.deleteNotExistedInSource == 1)
+                        {
+                            try
+                            {
+                                Directory.Delete(to);
+                                GlobalFunctions.syncFileTable.Rows[i]["Synced"] = "Folder Deleted";
+                                GlobalFunctions.syncFileTable.Rows[i].AcceptChanges();
+                            }
+                            catch (Exception e)
+                            {
+                                GlobalFunctions.syncFileTable.Rows[i]["Synced"] = "Not Deleted";
+                                GlobalFunctions.syncFileTable.Rows[i].AcceptChanges();
+                            }
+                        }
+                    }
+                    else if (dirNameList.Count > (short)GlobalFunctions.syncFileTable.Rows[i]["dirLevel"] && lastDirName != GlobalFunctions.syncFileTable.Rows[i]["pureFileName"].ToString())
+                    {
+                        dirNameList[(short)GlobalFunctions.syncFileTable.Rows[i]["dirLevel"]] = GlobalFunctions.syncFileTable.Rows[i]["pureFileName"].ToString();
+                        lastDirName = GlobalFunctions.syncFileTable.Rows[i]["pureFileName"].ToString();
+                        to = GlobalFunctions.currentSyncTask.ToFolder;
+                        from = GlobalFunctions.currentSyncTask.FromFolder;
+                        for (int j = 0; j < dirNameList.Count && j <= (short)GlobalFunctions.syncFileTable.Rows[i]["dirLevel"] ; j++)
+                        {
+                            to = to + "\\" + dirNameList[j];
+                            from = from + "\\" + dirNameList[j];
+                        }
+                        if (!(bool)GlobalFunctions.syncFileTable.Rows[i]["found"])
+                        {
+                            Directory.CreateDirectory(to);
+                            GlobalFunctions.syncFileTable.Rows[i]["Synced"] = "Folder Created";
+                            GlobalFunctions.syncFileTable.Rows[i].AcceptChanges();
+                        }
+                        if ((Char)GlobalFunctions.syncFileTable.Rows[i]["notExisted"] == 'Y' && GlobalFunctions.currentSyncTask.deleteNotExistedInSource == 1)
+                        {
+                            try
+                            {
+                                Directory.Delete(to);
+                                GlobalFunctions.syncFileTable.Rows[i]["Synced"] = "Folder Deleted";
+                                GlobalFunctions.syncFileTable.Rows[i].AcceptChanges();
+                            }
+                            catch (Exception e)
+                            {
+                                GlobalFunctions.syncFileTable.Rows[i]["Synced"] = "Not Deleted";
+                                GlobalFunctions.syncFileTable.Rows[i].AcceptChanges();
+                            }
+                        }
+                    }
+                }
+                else
+                {
+                    // A file missing at the source is only removed when deleteNotExistedInSource
+                    // is 1. Otherwise it is marked "Skip delete", so the log still shows it.
+                    if ((Char)GlobalFunctions.syncFileTable.Rows[i]["notExisted"] == 'Y')
+                    {
+                        if (GlobalFunctions.currentSyncTask.deleteNotExistedInSource == 1)
+                        {
+                            try
+                            {
+                                File.Delete(to + "\\" + GlobalFunctions.syncFileTable.Rows[i]["pureFileName"].ToString());
+                                GlobalFunctions.syncFileTable.Rows[i]["Synced"] = "Deleted";
+                                GlobalFunctions.syncFileTable.Rows[i].AcceptChanges();
+                            }
+                            catch (Exception e)
+                            {
+                                GlobalFunctions.syncFileTable.Rows[i]["Synced"] = "deleted failed";
+                                GlobalFunctions.syncFileTable.Rows[i].AcceptChanges();
+                            }
+                        }
+                        else
+                        {
+                            GlobalFunctions.syncFileTable.Rows[i]["Synced"] = "Skip delete";
+                            GlobalFunctions.syncFileTable.Rows[i].AcceptChanges();
+                        }
+                    }
+                    else if ((Char)GlobalFunctions.syncFileTable.Rows[i]["timeResult"] != 'E')
+                    {
+                        // With overrideIsNewerThanSource at 0, only 'G' rows (the source is newer)
+                        // are copied. With any other value, every row with a comparison result is
+                        // copied, 'L' included, so a newer target file is overwritten.
+                        if (GlobalFunctions.currentSyncTask.overrideIsNewerThanSource == 0)
+                        {
+                            if ((Char)GlobalFunctions.syncFileTable.Rows[i]["timeResult"] == 'G')
+                            {
+                                // The delete comes first because File.Copy without the overwrite
+                                // flag throws when the target exists. File.Delete does not throw
+                                // when the file is already absent, which covers new files.
+                                File.Delete(to + "\\" + GlobalFunctions.syncFileTable.Rows[i]["pureFileName"].ToString());
+                                File.Copy(from + "\\" + GlobalFunctions.syncFileTable.Rows[i]["pureFileName"].ToString(), to + "\\" + GlobalFunctions.syncFileTable.Rows[i]["pureFileName"].ToString());
+
+                                GlobalFunctions.syncFileTable.Rows[i]["Synced"] = "Succeeded";
+                                GlobalFunctions.syncFileTable.Rows[i].AcceptChanges();
+                            }
+                        }
+                        else
+                        {
+                            if ((Char)GlobalFunctions.syncFileTable.Rows[i]["timeResult"] != ' ')
+                            {
+                                File.Delete(to + "\\" + GlobalFunctions.syncFileTable.Rows[i]["pureFileName"].ToString());
+                                File.Copy(from + "\\" + GlobalFunctions.syncFileTable.Rows[i]["pureFileName"].ToString(), to + "\\" + GlobalFunctions.syncFileTable.Rows[i]["pureFileName"].ToString());
+
+                                GlobalFunctions.syncFileTable.Rows[i]["Synced"] = "Succeeded";
+                                GlobalFunctions.syncFileTable.Rows[i].AcceptChanges();
+                            }
+                        }
+                    }
+                }
+                
+                // The row colour follows a fixed priority: new, then newer, then older, then
+                // missing at source. A new row always gets the "new" colour whatever its time
+                // result.
+                if ((bool)GlobalFunctions.syncFileTable.Rows[i]["found"] == false)
+                {
+                    s.Append("<tr style='background-color:" + ColorTranslator.ToHtml(colorIsNew) + ";'> <td> " + GlobalFunctions.syncFileTable.Rows[i]["No"].ToString() + "</td>");
+                }
+                else if ((Char)GlobalFunctions.syncFileTable.Rows[i]["timeResult"] == 'G')
+                {
+                    s.Append("<tr style='background-color:" + ColorTranslator.ToHtml(colorNewer) + ";'> <td> " + GlobalFunctions.syncFileTable.Rows[i]["No"].ToString() + "</td>");
+                }
+                else if ((Char)GlobalFunctions.syncFileTable.Rows[i]["timeResult"] == 'L')
+                {
+                    s.Append("<tr style='background-color:" + ColorTranslator.ToHtml(colorOlder) + ";'> <td> " + GlobalFunctions.syncFileTable.Rows[i]["No"].ToString() + "</td>");
+                }
+                else if ((Char)GlobalFunctions.syncFileTable.Rows[i]["notExisted"] == 'Y')
+                {
+                    s.Append("<tr style='background-color:" + ColorTranslator.ToHtml(colorNotExisted) + ";'> <td> " + GlobalFunctions.syncFileTable.Rows[i]["No"].ToString() + "</td>");
+                }
+                else
+                {
+                    s.Append("<tr> <td> " + GlobalFunctions.syncFileTable.Rows[i]["No"].ToString() + "</td>");
+                }
+
+                // The indent is dirLevel0 * 40 pixels, e.g. 2 would give 80px. dirLevel0 stays 0
+                // in this method.
+                innerTemplateReplaced = innerTemplate.Replace("@width", (dirLevel0 * 40).ToString());
+                // TrimStart drops the leading spaces the scan adds for indentation, so the span
+                // padding is the only indent in the HTML.
+                innerTemplateReplaced = innerTemplateReplaced.Replace("@fileName", GlobalFunctions.syncFileTable.Rows[i]["fileName"].ToString().TrimStart());
+
+                
+                s.Append(innerTemplateReplaced);
+
+                s.Append("<td>" + GlobalFunctions.syncFileTable.Rows[i]["timeModified"].ToString() + "</td> <td>" + GlobalFunctions.syncFileTable.Rows[i]["size"].ToString() + "</td>");
+
+                if ((bool)GlobalFunctions.syncFileTable.Rows[i]["found"] == false)
+                {
+                    s.Append("<td> new </td> ");
+                    s.Append("<td>" + GlobalFunctions.syncFileTable.Rows[i]["Synced"].ToString() + "</td>");
+                }
+                else if ((Char)GlobalFunctions.syncFileTable.Rows[i]["timeResult"] != 'E' && (Char)GlobalFunctions.syncFileTable.Rows[i]["timeResult"] != ' ')
+                {
+                    s.Append("<td> changed</td> ");
+                    s.Append("<td>" + GlobalFunctions.syncFileTable.Rows[i]["Synced"].ToString() + "</td>");
+                }
+                else
+                {
+                    s.Append("<td> &nbsp;</td> ");
+                    s.Append("<td> &nbsp;</td>");
+                }
+
+                s.Append(" </tr>\r\n");
+                // Each row is encoded and written at once, and the builder is emptied, so memory
+                // does not grow with the table and rows written before a failure stay in the file.
+                TINFO = System.Text.Encoding.UTF8.GetBytes(s.ToString());
+                s.Remove(0, s.Length);
+                f.Write(TINFO, 0, TINFO.Length);  
+
+            }
+            TINFO = Encoding.UTF8.GetBytes(logTableEnd());
+            f.Write(TINFO, 0, TINFO.Length);
+            f.Flush();
+            f.Close();
+            f.Dispose();
+        }
+
+
+        /// <summary>
+        /// manualSyncing and IsBusy both guard against a second start while a sync is running. The
+        /// buttons are disabled before RunWorkerAsync so the UI cannot start another one.
+        /// </summary>
+        private void toolStripBtnSyncNow_Click(object sender, EventArgs e)
+        {
+            if (manualSyncing)
+            {
+                return;
+            }
+            this.backgroundWorker1.WorkerReportsProgress = true;
+            this.backgroundWorker1.WorkerSupportsCancellation = true;
+
+            // The worker is shared through GlobalFunctions so code outside the form can report
+            // progress and check for cancellation.
+            GlobalFunctions.syncBackgroundWorker = this.backgroundWorker1;
+            if (!this.backgroundWorker1.IsBusy)
+            {
+                manualSyncing = true;
+                this.toolStripBtnStopSync.Visible = true;
+                this.toolScanAndSync.Enabled = false;
+                this.toolStripBtnSyncNow.Enabled = false;
+                this.toolStripBtnScan.Enabled = false;
+
+                GsUpdate.WriteLog("Sync task: " + GlobalFunctions.currentSyncTask.TaskName);
+                
+                this.backgroundWorker1.RunWorkerAsync("begin");
+            }
+        }
+        private void SyncScanedTask(bool openLogFile)
+        {
+            // A null or empty table means nothing was scanned, so there is nothing to sync and no
+            // log is written.
+            if(GlobalFunctions.syncFileTable==null    || GlobalFunctions.syncFileTable.Rows.Count == 0)
+            {
+                return;
+            }  
+            this.pictureBoxLoading.Visible = true;
+            this.pictureBoxLoading.Invalidate();
+
+            try
+            {
+                //进行同步
+                if (GlobalFunctions.currentSyncTask.ToFolder.ToLower().StartsWith("ftp://"))
+                {
+                    bool uncAccessRight = true;
+
+                    UNCAccessWithCredentials unc2 = null;
+
+                    // Substring(0, 2) needs a folder path of at least two characters. A shorter
+                    // one throws, and the outer catch reports it as "Sync failed".
+                    if (!(GlobalFunctions.currentSyncTask.FromFolder.Substring(0, 2).ToLower() == @"\\"))//开头为\\的为windows共享文件夹
+                    {
+
+                    }
+                    else
+                    {
+                        unc2 = new UNCAccessWithCredentials();
+                        // For an FTP target, only the source can be a network share, and it is
+                        // opened with the source credentials. If that login fails, no sync runs
+                        // and no message is shown in this branch.
+                        if (unc2.NetUseWithCredentials(GlobalFunctions.currentSyncTask.FromFolder,
+                                GlobalFunctions.currentSyncTask.FromUserName, "",
+                                GlobalFunctions.currentSyncTask.FromPs))
+                        {
+                        }
+                        else
+                        {
+                            uncAccessRight = false;
+                        }
+                    }
+                    if (uncAccessRight)
+                    {
+                        SyncNowFromLocalToFtp(openLogFile);
+                    }
+                       
+                    // The share connection is released only after the sync has returned, because
+                    // the sync reads through it.
+                    if (unc2 != null)
+                    {
+                        unc2.Dispose();
+                    }
+                }
+                else
+                {
+                    if (GlobalFunctions.currentSyncTask.ToFolder.Substring(0, 2).ToLower() == @"\\"  //开头为\\的为windows共享文件夹
+                        || GlobalFunctions.currentSyncTask.FromFolder.Substring(0, 2).ToLower() == @"\\")//开头为\\的为windows共享文件夹
+                    {
+                        bool uncAccessRight = true;
+                        UNCAccessWithCredentials unc1 = null;
+                        UNCAccessWithCredentials unc2 = null;
+                        if (GlobalFunctions.currentSyncTask.FromFolder.Substring(0, 2).ToLower() == @"\\")//开头为\\的为windows共享文件夹
+                        {
+                            unc1 = new UNCAccessWithCredentials();
+
+
+                            if (unc1.NetUseWithCredentials(GlobalFunctions.currentSyncTask.FromFolder,
+                                    GlobalFunctions.currentSyncTask.FromUserName, "",
+                                    GlobalFunctions.currentSyncTask.FromPs))
+                            {
+                            }
+                            else
+                            {
+                                uncAccessRight = false;
+                            }
+
+                        }
+
+                        // A target share is opened with the ToFtpUserName and ToFtpPs fields. The
+                        // same task fields serve as the FTP login and as the share login.
+                        if (GlobalFunctions.currentSyncTask.ToFolder.Substring(0, 2).ToLower() == @"\\")//开头为\\的为windows共享文件夹
+                        {
+                            unc2 = new UNCAccessWithCredentials();
+                            if (unc2.NetUseWithCredentials(GlobalFunctions.currentSyncTask.ToFolder,
+                                    GlobalFunctions.currentSyncTask.ToFtpUserName, "",
+                                    GlobalFunctions.currentSyncTask.ToFtpPs))
+                            {
+                            }
+                            else
+                            {
+                                uncAccessRight = false;
+                            }
+                        }
+
+                        // The sync runs only if every share that was needed logged in. Here the
+                        // connections are released only on the success path, after the sync.
+                        if (uncAccessRight)
+                        {
+                            SyncNowForLocalOrUnc(openLogFile);
+                            if (unc1 != null)
+                            {
+                                unc1.Dispose();
+                            }
+                            if (unc2 != null)
+                            {
+                                unc2.Dispose();
+                            }
+                        }
+                        else
+                        {
+                            MessageBox.Show("Password for directory is wrong: can't login.", "Failed to connect", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        }
+                    }
+                    else 
+                    {
+                        // Neither side is a share, so no login is needed.
+                        SyncNowForLocalOrUnc(openLogFile);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Sync failed: " + ex.Message);
+            }
+
+            this.pictureBoxLoading.Visible = false;
+        }
+
+        private void chkShowChanged_CheckedChanged(object sender, EventArgs e)
+        {
+
+        }
+
+        private void exitToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            this.CloseFromExitButton = true;
+            this.Close();
+        }
+        private void toolStripBtnOpen_Click(object sender, EventArgs e)
+        {
+            OpenFileDialog openFileDialog2 = new OpenFileDialog();
+            openFileDialog2.DefaultExt = "*.xml";
+            openFileDialog2.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+            if (openFileDialog2.ShowDialog() == DialogResult.OK)
+            {
+                // The settings are reset before reading, so tasks from a previously opened project
+                // do not mix with the new one.
+                comboBoxProject.Items.Clear();
+                SettingXml.EasySyncSettings = new SyncSettings();
+                SettingXml.EasySyncSettings.ProjectFileName = openFileDialog2.FileName;
+                SettingXml.EasySyncSettings.ProjectComment = "Smart File and Db Sync Project Settings (www.selvotor.com";
+                SettingXml.EasySyncSettings.ProjectName = "";
+                SettingXml.EasySyncSettings.SyncTasks = new List<SyncTask>();
+                try
+                {
+                    SettingXml.ReadSettings(ref SettingXml.EasySyncSettings);
+                    comboBoxProject.Items.Clear();
+                    for (int i = 0; i < SettingXml.EasySyncSettings.SyncTasks.Count; i++)
+                    {
+                        comboBoxProject.Items.Add(SettingXml.EasySyncSettings.SyncTasks[i].TaskName);
+                    }
+                    // Scanning is only enabled when the project has at least one task, and the
+                    // first task is shown by default.
+                    if (SettingXml.EasySyncSettings.SyncTasks.Count > 0)
+                    {
+                        comboBoxProject.SelectedIndex = 0;
+                        textBoxFrom.Text = SettingXml.EasySyncSettings.SyncTasks[0].FromFolder;
+                        textBoxTo.Text = SettingXml.EasySyncSettings.SyncTasks[0].ToFolder;
+                        this.toolStripBtnScan.Enabled = true;
+                    }
+                    else
+                    {
+                        this.toolStripBtnScan.Enabled = false;
+                    }
+
+                    toolStripBtnEdit.Enabled = true;
+                    EditToolStripMenuItem.Enabled = true;
+
+                    // The opened project path is stored as "latest", presumably so it can be
+                    // reopened later.
+                    GlobalFunctions.WriteConfig("latest", SettingXml.EasySyncSettings.ProjectFileName);
+                }
+                catch (Exception exc)
+                {
+                    MessageBox.Show(exc.Message);
+                }
+            }
+            openFileDialog2.Dispose();
+        }
+
+        /// <summary>
+        /// This overload lists local files as rows with no comparison. It recurses through
+        /// ScanFilesIntoTable, not through itself. Directory rows store the full path in
+        /// pureFileName here, while the other overloads store only the name.
+        /// </summary>
+        private void ScanFilesIntoTableFromFtp(string from, short level, string userName, string ps)
+        {
+            DirectoryInfo directory = new DirectoryInfo(from);
+            FileInfo[] subFiles = directory.GetFiles("*.*", SearchOption.TopDirectoryOnly);
+            string innerString = "";
+
+            if (level > 0)
+            {
+                // The indent is 4 spaces per level, e.g. level 2 gives 8 spaces before the name.
+                innerString = new string(' ', level * 4);
+            }
+
+            DataRow row2;
+            foreach (FileInfo file in subFiles)
+            {
+                Application.DoEvents();
+                row2 = GlobalFunctions.syncFileTable.NewRow();
+
+                GlobalFunctions.totalFileCount++;
+                row2["No"] = GlobalFunctions.totalFileCount;
+                row2["fileName"] = innerString + file.Name;
+                row2["pureFileName"] = file.Name;
+                row2["isDir"] = 'N';
+                row2["dirLevel"] = level;
+                row2["found"] = false;
+                row2["sizeResult"] = ' ';
+                row2["size"] = "";
+                row2["timeModified"] = "";
+                row2["timeResult"] = ' ';
+                row2["synced"] = 'N';
+
+                GlobalFunctions.syncFileTable.Rows.Add(row2);
+            }
+            DataRow tDirRow;
+            string[] subDirectories = Directory.GetDirectories(from, "*", SearchOption.TopDirectoryOnly);
+            foreach (string dir in subDirectories)
+            {
+                tDirRow = GlobalFunctions.syncFileTable.NewRow();
+
+                GlobalFunctions.totalFileCount++;
+                tDirRow["No"] = GlobalFunctions.totalFileCount;
+                tDirRow["fileName"] = innerString + "[Dir]" + dir;
+                tDirRow["pureFileName"] = dir;
+                tDirRow["isDir"] = 'Y';
+                tDirRow["dirLevel"] = level;
+                tDirRow["found"] = false;
+                tDirRow["sizeResult"] = ' ';
+                tDirRow["size"] = "";
+                tDirRow["timeModified"] = "";
+                tDirRow["timeResult"] = ' ';
+                tDirRow["synced"] = 'N';
+
+                GlobalFunctions.syncFileTable.Rows.Add(tDirRow);
+
+                Application.DoEvents();
+                ScanFilesIntoTable(dir, (short)(level + 1));
+            }
+        }
+        /// <summary>
+        /// This overload compares one local folder with the matching FTP listing and adds one row
+        /// per difference. keepAdd marks the remote entries not yet matched to a local file or
+        /// folder. Those left true afterwards become "missing at source" rows.
+        /// </summary>
+        private void ScanFilesIntoTableFromFtp(string from, string to, short level, int indexExcluded, string userName, string ps)
+        {
+            int i = 0;
+            string innerString = "";
+
+            if (level > 0)
+            {
+                innerString = new string(' ', level * 4);
+            }
+
+            DirectoryInfo directory = new DirectoryInfo(from);
+            FileInfo[] subFiles = directory.GetFiles("*.*", SearchOption.TopDirectoryOnly);
+
+            GlobalFunctions.FtpDirectoryList[] lst = ReadFileDirFromFtp(to, userName, ps);
+            bool[] keepAdd = new bool[lst.Length];
+
+
+            for (i = 0; i < lst.Length; i++)
+            {
+                keepAdd[i] = true;
+            }
+            long localTicks;
+            long remoteTicks;
+            try
+            {
+                DataRow row;
+                foreach (FileInfo file in subFiles)
+                {
+                    // Excluded extensions are compared in lower case, as Extension returns them
+                    // with the leading dot.
+                    if (GlobalFunctions.currentSyncTask.excludedFileExtensions.Length > 0 && GlobalFunctions.currentSyncTask.excludedFileExtensions.IndexOf(file.Extension.ToLower()) >= 0)
+                    {
+                        continue;
+                    }
+                    row = GlobalFunctions.syncFileTable.NewRow();
+
+                    Application.DoEvents();
+
+                    row["fileName"] = innerString + file.Name;
+                    row["pureFileName"] = file.Name;
+                    row["isDir"] = 'N';
+                    row["dirLevel"] = level;
+                    row["found"] = false;
+                    row["synced"] = 'N';
+                    row["notExisted"] = 'N';
+                    row["direction"] = 'L';
+
+                    for (i = 0; i < lst.Length; i++)
+                    {
+                        // Names are compared with ==, which is ordinal and case-sensitive, so
+                        // "A.txt" and "a.txt" count as different files.
+                        if (file.Name == lst[i].FileName)
+                        {
+                            row["found"] = true;
+                            keepAdd[i] = false;
+
+                            // Only the date part is compared, so edits on the same day count as
+                            // equal times. For example, 10:00 and 15:30 on one day give 'E', and
+                            // only a size difference can then mark the file as changed.
+                            localTicks = file.LastWriteTime.Date.Ticks;
+                            remoteTicks = lst[i].LastTimeModifed.Date.Ticks;
+
+                            if (localTicks > remoteTicks)
+                            {
+                                row["timeResult"] = 'G';
+                                row["timeModified"] = string.Format("{0:yyyy-MM-dd HH:mm:ss} > {1:yyyy-MM-dd HH:mm:ss}", file.LastWriteTime.Date, lst[i].LastTimeModifed.Date);
+                                row["direction"] = 'L';
+                            }
+                            else if (localTicks < remoteTicks)
+                            {
+                                row["timeResult"] = 'L';
+                                row["timeModified"] = string.Format("{0:yyyy-MM-dd HH:mm:ss} < {1:yyyy-MM-dd HH:mm:ss}", file.LastWriteTime.Date, lst[i].LastTimeModifed.Date);
+                                row["direction"] = 'R';
+                            }
+                            else
+                            {
+                                row["direction"] = 'S';
+                                row["timeResult"] = 'E';
+                                row["timeModified"] = string.Format("{0:yyyy-MM-dd HH:mm:ss} same", file.LastWriteTime.Date);
+                            }
+
+                            // A size difference in either direction sets direction 'L', so the
+                            // local copy wins even when the remote file is larger.
+                            if (file.Length > lst[i].size)
+                            {
+                                row["sizeResult"] = 'G';
+                                row["size"] = string.Format("{0} > {1}", file.Length, lst[i].size);
+                                row["direction"] = 'L';
+                                break;
+                            }
+                            if (file.Length < lst[i].size)
+                            {
+                                row["sizeResult"] = 'L';
+                                row["size"] = string.Format("{0} < {1}", file.Length, lst[i].size);
+                                row["direction"] = 'L';
+                                break;
+                            }
+                            row["sizeResult"] = 'E';
+                            row["size"] = string.Format("{0} same", file.Length);
+                            break;
+                        }
+                    }
+                    // A file with no remote match is new. It gets timeResult 'G' so the sync step
+                    // copies it.
+                    if ((bool)row["found"] == false)
+                    {
+                        row["sizeResult"] = ' ';
+                        row["size"] = "";
+                        row["timeModified"] = string.Format("{0:yyyy-MM-dd HH:mm:ss}", file.LastWriteTime.Date);
+                        row["timeResult"] = 'G';
+                    }
+                    // When only changed rows are shown, unchanged files are dropped from the table
+                    // entirely, and the row numbers stay consecutive.
+                    if (chkShowChanged.Checked == false)
+                    {
+                        GlobalFunctions.totalFileCount++;
+                        row["No"] = GlobalFunctions.totalFileCount;
+                        GlobalFunctions.syncFileTable.Rows.Add(row);
+                    }
+                    else if ((bool)row["found"] == false || (char)row["timeResult"] != 'E' || (char)row["sizeResult"] != 'E')
+                    {
+                        // A file with the same date but a different size is turned into 'G',
+                        // because the sync step copies on 'G' even when overrideIsNewerThanSource
+                        // is 0.
+                        if ((char)row["timeResult"] == 'E')
+                        {
+                            row["timeResult"] = 'G';    // indicates the file size is different.
+                        }
+                        GlobalFunctions.totalFileCount++;
+                        row["No"] = GlobalFunctions.totalFileCount;
+                        GlobalFunctions.syncFileTable.Rows.Add(row);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                throw;
+            }
+
+
+
+
+            // Remote files with no local match are added with found true and notExisted 'Y'. The
+            // sync step then deletes them only if the task allows deletes.
+            for (i = 0; i < lst.Length; i++)
+            {
+                if (lst[i].isDir != 'Y' && keepAdd[i])
+                {
+                    if (GlobalFunctions.currentSyncTask.excludedFileExtensions.Length > 0 && GlobalFunctions.currentSyncTask.excludedFileExtensions.IndexOf(Path.GetExtension(lst[i].FileName).ToLower()) >= 0)
+                    {
+                        continue;
+                    }
+                    DataRow row = GlobalFunctions.syncFileTable.NewRow();
+
+                    Application.DoEvents();
+
+                    row["fileName"] = innerString + lst[i].FileName;
+                    row["pureFileName"] = lst[i].FileName;
+                    row["isDir"] = 'N';
+                    row["dirLevel"] = level;
+                    row["found"] = true;
+                    row["synced"] = 'N';
+                    row["sizeResult"] = ' ';
+                    row["size"] = string.Format("des={0}", lst[i].size);
+                    row["timeModified"] = string.Format("des={0:yyyy-MM-dd HH:mm:ss}", lst[i].LastTimeModifed);
+                    row["timeResult"] = ' ';
+                    row["notExisted"] = 'Y';
+                    row["direction"] = 'L';
+                    GlobalFunctions.totalFileCount++;
+                    row["No"] = GlobalFunctions.totalFileCount;
+                    GlobalFunctions.syncFileTable.Rows.Add(row);
+                }
+            }
+            DataRow row2;
+            string[] subDirectories = Directory.GetDirectories(from, "*", SearchOption.TopDirectoryOnly);
+            int indexExcluded0 = 0;
+            try
+            {
+                if (level == 0)
+                {
+                    indexExcluded0 = GlobalFunctions.currentSyncTask.ExcludedFoldersNumber;
+                }
+                bool goOnAddTable = false;
+                foreach (string dir in subDirectories)
+                {
+                    goOnAddTable = false;
+                    // This takes the name after the parent path and its separator, e.g. "C:\a"
+                    // with "C:\a\b" gives "b". The parent path must therefore have no trailing
+                    // separator.
+                    string dirName = dir.Substring(from.Length + 1);  // to get the DirectoryName only. Don't include the full folder path.
+                    // Excluded folders are checked only at the top level, and by name. A folder
+                    // with the same name deeper down is still scanned.
+                    if (level == 0 && indexExcluded0 > 0 && GlobalFunctions.currentSyncTask.ExcludedFolders.IndexOf(dirName) >= 0)
+                    {
+                        continue;
+                    }
+                    row2 = GlobalFunctions.syncFileTable.NewRow();
+
+                    row2["fileName"] = innerString + "[Dir]" + dirName;
+                    row2["pureFileName"] = dirName;
+                    row2["isDir"] = 'Y';
+                    row2["dirLevel"] = level;
+                    row2["found"] = false;
+                    row2["sizeResult"] = ' ';
+                    row2["size"] = "";
+                    row2["timeModified"] = "";
+                    row2["timeResult"] = ' ';
+                    row2["synced"] = 'N';
+                    row2["notExisted"] = 'N';
+                    row2["direction"] = 'L';
+                    for (i = 0; i < lst.Length; i++)
+                    {
+                        if (lst[i].isDir == 'Y' && dirName == lst[i].FileName)
+                        {
+                            keepAdd[i] = false;
+
+                            row2["found"] = true;
+                            GlobalFunctions.totalFileCount++;
+                            row2["No"] = GlobalFunctions.totalFileCount;
+                            GlobalFunctions.syncFileTable.Rows.Add(row2);
+
+                            // The folder row was just added, so Rows[oldCount - 1] is that row. If
+                            // the recursive scan adds nothing, the folder holds no changes and the
+                            // row is removed in the changed-only view.
+                            int oldCount = GlobalFunctions.syncFileTable.Rows.Count;
+                            ScanFilesIntoTableFromFtp(
+                                        dir,
+                                        to + lst[i].FileName + "/",
+                                        (short)(level + 1), indexExcluded, userName, ps);
+
+                            if (!chkShowChanged.Checked)
+                            {
+                            }
+                            else
+                            {
+                                if (GlobalFunctions.syncFileTable.Rows.Count == oldCount)
+                                {
+                                    GlobalFunctions.syncFileTable.Rows[oldCount - 1].Delete();
+                                    GlobalFunctions.syncFileTable.AcceptChanges();
+                                    GlobalFunctions.totalFileCount--;
+                                    // goOnAddTable only keeps the removed row from being added
+                                    // again below.
+                                    goOnAddTable = true;
+                                }
+                            }
+                            break;
+                        }
+                    }
+                    if (!goOnAddTable)
+                    {
+                        // A local folder with no remote match is added as new, and all its
+                        // contents are listed without comparison.
+                        if ((bool)row2["found"] == false)
+                        {
+                            GlobalFunctions.totalFileCount++;
+                            row2["No"] = GlobalFunctions.totalFileCount;
+                            GlobalFunctions.syncFileTable.Rows.Add(row2);
+
+                            ScanFilesIntoTable(dir, (short)(level + 1));
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                throw;
+            }
+            for (i = 0; i < lst.Length; i++)
+            {
+                // Remote-only folders get a single row marked missing at source. Their contents
+                // are not listed.
+                if (lst[i].isDir == 'Y' && keepAdd[i])
+                {
+                    if (level == 0 && indexExcluded0 > 0 && GlobalFunctions.currentSyncTask.ExcludedFolders.IndexOf(lst[i].FileName) >= 0)
+                    {
+                        continue;
+                    }
+                    row2 = GlobalFunctions.syncFileTable.NewRow();
+                    Application.DoEvents();
+
+                    row2["fileName"] = innerString + "[Dir]" + lst[i].FileName;
+                    row2["pureFileName"] = lst[i].FileName;
+                    row2["isDir"] = 'Y';
+                    row2["dirLevel"] = level;
+                    row2["found"] = true;
+                    row2["sizeResult"] = ' ';
+                    row2["size"] = "";
+                    row2["timeModified"] = "";
+                    row2["timeResult"] = ' ';
+                    row2["synced"] = 'N';
+                    row2["notExisted"] = 'Y';
+                    row2["direction"] = 'L';
+
+                    GlobalFunctions.totalFileCount++;
+                    row2["No"] = GlobalFunctions.totalFileCount;
+                    GlobalFunctions.syncFileTable.Rows.Add(row2);
+                }
+            }
+        }
+        /// <summary>
+        /// This overload lists a local folder that has no counterpart. Every file gets 'G' with its
+        /// size and time, so the sync step copies it.
+        /// </summary>
+        private void ScanFilesIntoTableFromFtp(string from, short level)
+        {
+            DirectoryInfo directory = new DirectoryInfo(from);
+            FileInfo[] subFiles = directory.GetFiles("*.*", SearchOption.TopDirectoryOnly);
+            string innerString = "";
+
+            if (level > 0)
+            {
+                innerString = new string(' ', level * 4);
+            }
+
+            DataRow row2;
+            foreach (FileInfo file in subFiles)
+            {
+                Application.DoEvents();
+                row2 = GlobalFunctions.syncFileTable.NewRow();
+
+                GlobalFunctions.totalFileCount++;
+                row2["No"] = GlobalFunctions.totalFileCount;
+                row2["fileName"] = innerString + file.Name;
+                row2["pureFileName"] = file.Name;
+                row2["isDir"] = 'N';
+                row2["dirLevel"] = level;
+                row2["found"] = false;
+                row2["sizeResult"] = 'G';
+                row2["size"] = file.Length.ToString();
+                row2["timeModified"] = string.Format("new={0:yyyy-MM-dd HH:mm:ss}", file.LastWriteTime);
+                row2["timeResult"] = 'G'; // because it is new added.
+                row2["synced"] = 'N';
+                row2["notExisted"] = 'N';
+                row2["direction"] = 'L';
+
+                GlobalFunctions.syncFileTable.Rows.Add(row2);
+            }
+            DataRow tDirRow;
+            string[] subDirectories = Directory.GetDirectories(from, "*", SearchOption.TopDirectoryOnly);
+            for (int i = 0; i < subDirectories.Length; i++)
+            {
+                // This keeps only the folder name, e.g. "C:\a\b" under "C:\a" becomes "b". The
+                // full path is rebuilt for the recursive call.
+                subDirectories[i] = subDirectories[i].Substring(from.Length + 1);   // to get the DirectoryName only. Don't include the full folder path.
+            }
+
+            foreach (string dir in subDirectories)
+            {
+                tDirRow = GlobalFunctions.syncFileTable.NewRow();
+
+                GlobalFunctions.totalFileCount++;
+                tDirRow["No"] = GlobalFunctions.totalFileCount;
+                tDirRow["fileName"] = innerString + "[Dir]" + dir;
+                tDirRow["pureFileName"] = dir;
+                tDirRow["isDir"] = 'Y';
+                tDirRow["dirLevel"] = level;
+                tDirRow["found"] = false;
+                tDirRow["sizeResult"] = ' ';
+                tDirRow["size"] = "";
+                tDirRow["timeModified"] = "";
+                tDirRow["timeResult"] = ' ';
+                tDirRow["synced"] = 'N';
+                tDirRow["notExisted"] = 'N';
+                tDirRow["direction"] = 'L';
+                GlobalFunctions.syncFileTable.Rows.Add(tDirRow);
+
+                Application.DoEvents();
+                ScanFilesIntoTable(from + "\\" + dir, (short)(level + 1));
+            }
+        }
+    }
+}
