@@ -1,0 +1,15 @@
+#!/usr/bin/env bash
+# Installs what the build, the tests and the program need on Debian (run as root), then builds.
+set -euo pipefail
+cd "$(dirname "$0")/.."
+
+need=""
+for p in mono-devel xvfb xauth; do
+    dpkg -s "$p" >/dev/null 2>&1 || need="$need $p"
+done
+if [ -n "$need" ]; then
+    apt-get update -qq
+    DEBIAN_FRONTEND=noninteractive apt-get install -y -qq $need >/dev/null
+fi
+
+dotnet build SmartFileNDbSync.slnx -c Release -nologo -v q

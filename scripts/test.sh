@@ -1,0 +1,17 @@
+#!/usr/bin/env bash
+# Installs, builds, starts the stand-ins the tests need and runs the tests under Mono and Xvfb.
+set -euo pipefail
+cd "$(dirname "$0")/.."
+bash scripts/setup.sh
+
+export MONO_IOMAP=all
+runner="$HOME/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
+out=$(mktemp)
+set +e
+xvfb-run -a mono "$runner" tests/SmartFileNDbSync.Tests/bin/Release/net48/SmartFileNDbSync.Tests.dll -parallel none 2>&1 | tee "$out"
+rc=${PIPESTATUS[0]}
+set -e
+# The plain closing line: passed and failed counts from the runner's summary.
+awk -F'[:,] *' '/Total:/ { t=$2; e=$4; f=$6; s=$8; printf "%d passed, %d failed, %d skipped\n", t-e-f-s, e+f, s }' "$out" | tail -1
+rm -f "$out"
+exit $rc
