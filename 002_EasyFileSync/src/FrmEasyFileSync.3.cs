@@ -285,7 +285,7 @@ namespace EasyFileSync
                 this.backgroundWorker1.RunWorkerAsync("begin");
             }
         }
-        private void SyncScanedTask(bool openLogFile)
+        internal void SyncScanedTask(bool openLogFile)
         {
             // A null or empty table means nothing was scanned, so there is nothing to sync and no
             // log is written.
@@ -557,7 +557,7 @@ namespace EasyFileSync
             DirectoryInfo directory = new DirectoryInfo(from);
             FileInfo[] subFiles = directory.GetFiles("*.*", SearchOption.TopDirectoryOnly);
 
-            GlobalFunctions.FtpDirectoryList[] lst = ReadFileDirFromFtp(to, userName, ps);
+            GlobalFunctions.FtpDirectoryList[] lst = GlobalFunctions.ReadFileDirFromFtp(to, userName, ps);
             bool[] keepAdd = new bool[lst.Length];
 
 
