@@ -7,6 +7,7 @@ using Microsoft.Win32;
 using System.Collections.Generic;
 using System.IO;
 using System.Management;
+using System.ComponentModel;
 
 namespace EasyFileSync
 {
@@ -285,6 +286,101 @@ namespace EasyFileSync
                 this.backgroundWorker1.RunWorkerAsync("begin");
             }
         }
+        /// <summary>
+        /// The sync itself runs on the worker, so Stop can ask it to cancel.
+        /// </summary>
+        private void backgroundWorker1_DoWork(object sender, DoWorkEventArgs e)
+        {
+            SyncScanedTask(true);
+            e.Cancel = backgroundWorker1.CancellationPending;
+        }
+
+        private void backgroundWorker1_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            manualSyncing = false;
+            this.toolStripBtnStopSync.Visible = false;
+            this.toolScanAndSync.Enabled = true;
+            this.toolStripBtnSyncNow.Enabled = true;
+            this.toolStripBtnScan.Enabled = true;
+            if (e.Error != null)
+            {
+                MessageBox.Show("Sync failed: " + e.Error.Message);
+            }
+            // Bound again so the grid shows the Synced results.
+            dataGridView1.DataSource = null;
+            dataGridView1.DataSource = GlobalFunctions.syncFileTable;
+        }
+
+        private void toolStripBtnStopSync_Click(object sender, EventArgs e)
+        {
+            if (backgroundWorker1.IsBusy)
+            {
+                backgroundWorker1.CancelAsync();
+            }
+        }
+
+        private void toolScanAndSync_Click(object sender, EventArgs e)
+        {
+            if (comboBoxProject.SelectedIndex >= 0)
+            {
+                ScanTask(comboBoxProject.SelectedIndex);
+                if (toolStripBtnSyncNow.Enabled)
+                {
+                    toolStripBtnSyncNow_Click(sender, e);
+                }
+            }
+        }
+
+        private void toolStripBtnNew_Click(object sender, EventArgs e)
+        {
+            OpenTaskSettings(1);
+        }
+
+        private void toolStripBtnEdit_Click(object sender, EventArgs e)
+        {
+            OpenTaskSettings(2);
+        }
+
+        /// <summary>
+        /// Opens the task settings dialog for a new project (1) or the current one (2). When the
+        /// dialog was applied as the current project, its tasks are listed again.
+        /// </summary>
+        private void OpenTaskSettings(int openType)
+        {
+            SettingXml.EasySyncSettingsChanged = false;
+            using (TaskSettings taskSettings = new TaskSettings())
+            {
+                taskSettings.openType = openType;
+                taskSettings.ShowDialog(this);
+            }
+            if (SettingXml.EasySyncSettingsChanged)
+            {
+                comboBoxProject.Items.Clear();
+                textBoxFrom.Text = "";
+                textBoxTo.Text = "";
+                for (int i = 0; i < SettingXml.EasySyncSettings.SyncTasks.Count; i++)
+                {
+                    comboBoxProject.Items.Add(SettingXml.EasySyncSettings.SyncTasks[i].TaskName);
+                }
+                if (SettingXml.EasySyncSettings.SyncTasks.Count > 0)
+                {
+                    comboBoxProject.SelectedIndex = 0;
+                }
+                this.toolStripBtnScan.Enabled = SettingXml.EasySyncSettings.SyncTasks.Count > 0;
+                toolStripBtnEdit.Enabled = true;
+                EditToolStripMenuItem.Enabled = true;
+            }
+        }
+
+        private void comboBoxProject_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            if (comboBoxProject.SelectedIndex >= 0)
+            {
+                textBoxFrom.Text = SettingXml.EasySyncSettings.SyncTasks[comboBoxProject.SelectedIndex].FromFolder;
+                textBoxTo.Text = SettingXml.EasySyncSettings.SyncTasks[comboBoxProject.SelectedIndex].ToFolder;
+            }
+        }
+
         internal void SyncScanedTask(bool openLogFile)
         {
             // A null or empty table means nothing was scanned, so there is nothing to sync and no

@@ -31,11 +31,13 @@ namespace EasyFileSync
             this.components = new System.ComponentModel.Container();
             this.menuStrip1 = new System.Windows.Forms.MenuStrip();
             this.fileToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.NewToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.OpenToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.EditToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.toolStripMenuSeparator1 = new System.Windows.Forms.ToolStripSeparator();
             this.exitToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.toolStrip1 = new System.Windows.Forms.ToolStrip();
+            this.toolStripBtnNew = new System.Windows.Forms.ToolStripButton();
             this.toolStripBtnOpen = new System.Windows.Forms.ToolStripButton();
             this.toolStripBtnEdit = new System.Windows.Forms.ToolStripButton();
             this.toolStripSeparator1 = new System.Windows.Forms.ToolStripSeparator();
@@ -86,6 +88,7 @@ namespace EasyFileSync
             // fileToolStripMenuItem
             // 
             this.fileToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this.NewToolStripMenuItem,
             this.OpenToolStripMenuItem,
             this.EditToolStripMenuItem,
             this.toolStripMenuSeparator1,
@@ -93,6 +96,13 @@ namespace EasyFileSync
             this.fileToolStripMenuItem.Name = "fileToolStripMenuItem";
             this.fileToolStripMenuItem.Size = new System.Drawing.Size(37, 20);
             this.fileToolStripMenuItem.Text = "&File";
+            // 
+            // NewToolStripMenuItem
+            // 
+            this.NewToolStripMenuItem.Name = "NewToolStripMenuItem";
+            this.NewToolStripMenuItem.Size = new System.Drawing.Size(200, 22);
+            this.NewToolStripMenuItem.Text = "&New project...";
+            this.NewToolStripMenuItem.Click += new System.EventHandler(this.toolStripBtnNew_Click);
             // 
             // OpenToolStripMenuItem
             // 
@@ -107,6 +117,7 @@ namespace EasyFileSync
             this.EditToolStripMenuItem.Name = "EditToolStripMenuItem";
             this.EditToolStripMenuItem.Size = new System.Drawing.Size(200, 22);
             this.EditToolStripMenuItem.Text = "&Edit project...";
+            this.EditToolStripMenuItem.Click += new System.EventHandler(this.toolStripBtnEdit_Click);
             // 
             // toolStripMenuSeparator1
             // 
@@ -123,6 +134,7 @@ namespace EasyFileSync
             // toolStrip1
             // 
             this.toolStrip1.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this.toolStripBtnNew,
             this.toolStripBtnOpen,
             this.toolStripBtnEdit,
             this.toolStripSeparator1,
@@ -135,6 +147,14 @@ namespace EasyFileSync
             this.toolStrip1.Size = new System.Drawing.Size(884, 25);
             this.toolStrip1.TabIndex = 1;
             this.toolStrip1.Text = "toolStrip1";
+            // 
+            // toolStripBtnNew
+            // 
+            this.toolStripBtnNew.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Text;
+            this.toolStripBtnNew.Name = "toolStripBtnNew";
+            this.toolStripBtnNew.Size = new System.Drawing.Size(35, 22);
+            this.toolStripBtnNew.Text = "New";
+            this.toolStripBtnNew.Click += new System.EventHandler(this.toolStripBtnNew_Click);
             // 
             // toolStripBtnOpen
             // 
@@ -151,6 +171,7 @@ namespace EasyFileSync
             this.toolStripBtnEdit.Name = "toolStripBtnEdit";
             this.toolStripBtnEdit.Size = new System.Drawing.Size(31, 22);
             this.toolStripBtnEdit.Text = "Edit";
+            this.toolStripBtnEdit.Click += new System.EventHandler(this.toolStripBtnEdit_Click);
             // 
             // toolStripSeparator1
             // 
@@ -181,6 +202,7 @@ namespace EasyFileSync
             this.toolScanAndSync.Name = "toolScanAndSync";
             this.toolScanAndSync.Size = new System.Drawing.Size(86, 22);
             this.toolScanAndSync.Text = "Scan and sync";
+            this.toolScanAndSync.Click += new System.EventHandler(this.toolScanAndSync_Click);
             // 
             // toolStripBtnStopSync
             // 
@@ -189,6 +211,7 @@ namespace EasyFileSync
             this.toolStripBtnStopSync.Size = new System.Drawing.Size(35, 22);
             this.toolStripBtnStopSync.Text = "Stop";
             this.toolStripBtnStopSync.Visible = false;
+            this.toolStripBtnStopSync.Click += new System.EventHandler(this.toolStripBtnStopSync_Click);
             // 
             // panel1
             // 
@@ -226,6 +249,7 @@ namespace EasyFileSync
             this.comboBoxProject.Name = "comboBoxProject";
             this.comboBoxProject.Size = new System.Drawing.Size(300, 21);
             this.comboBoxProject.TabIndex = 1;
+            this.comboBoxProject.SelectedIndexChanged += new System.EventHandler(this.comboBoxProject_SelectedIndexChanged);
             // 
             // label2
             // 
@@ -391,6 +415,13 @@ namespace EasyFileSync
             this.statusLbl.Name = "statusLbl";
             this.statusLbl.Size = new System.Drawing.Size(0, 17);
             // 
+            // backgroundWorker1
+            // 
+            this.backgroundWorker1.WorkerReportsProgress = true;
+            this.backgroundWorker1.WorkerSupportsCancellation = true;
+            this.backgroundWorker1.DoWork += new System.ComponentModel.DoWorkEventHandler(this.backgroundWorker1_DoWork);
+            this.backgroundWorker1.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler(this.backgroundWorker1_RunWorkerCompleted);
+            // 
             // FrmEasyFileSync
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
@@ -424,11 +455,13 @@ namespace EasyFileSync
 
         private System.Windows.Forms.MenuStrip menuStrip1;
         private System.Windows.Forms.ToolStripMenuItem fileToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem NewToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem OpenToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem EditToolStripMenuItem;
         private System.Windows.Forms.ToolStripSeparator toolStripMenuSeparator1;
         private System.Windows.Forms.ToolStripMenuItem exitToolStripMenuItem;
         private System.Windows.Forms.ToolStrip toolStrip1;
+        private System.Windows.Forms.ToolStripButton toolStripBtnNew;
         private System.Windows.Forms.ToolStripButton toolStripBtnOpen;
         private System.Windows.Forms.ToolStripButton toolStripBtnEdit;
         private System.Windows.Forms.ToolStripSeparator toolStripSeparator1;

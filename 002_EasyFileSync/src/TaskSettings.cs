@@ -266,6 +266,7 @@ namespace EasyFileSync
                 aSyncSettings.SyncTasks.Add(aSyncTask);
                 cbBoxTasks.Items.Add(aSyncTask.TaskName);
                 isNewTask = false;
+                taskIndex = aSyncSettings.SyncTasks.Count - 1;
             }
             else
             {
@@ -334,6 +335,13 @@ namespace EasyFileSync
                 aSyncTask.SyncSubFolder = 1;
                 aSyncTask.BackupBeforeSync = 0;
                 aSyncTask.DeleteAfterSync = 0;
+
+                if (FromOneToTwo.Checked)
+                    aSyncTask.Direction = 1;
+                else if (From2To1.Checked)
+                    aSyncTask.Direction = 2;
+                else
+                    aSyncTask.Direction = 3;
 
                 aSyncSettings.SyncTasks[taskIndex] = aSyncTask;
             }

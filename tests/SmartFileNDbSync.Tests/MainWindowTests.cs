@@ -1,0 +1,221 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using EasyFileSync;
+using Xunit;
+
+namespace SmartFileNDbSync.Tests
+{
+    /// <summary>
+    /// The main window's jobs on two local folders, through its own handlers.
+    /// </summary>
+    public class MainWindowTests : IDisposable
+    {
+        private readonly FormHarness harness = new FormHarness();
+        private readonly string left = FormHarness.NewFolder();
+        private readonly string right = FormHarness.NewFolder();
+        private readonly DateTime t = new DateTime(2026, 3, 4, 10, 20, 30);
+        private FrmEasyFileSync form;
+
+        public MainWindowTests()
+        {
+            FormHarness.WriteFile(left + "/newer_left.txt", "left new", t);
+            FormHarness.WriteFile(right + "/newer_left.txt", "right old", t.AddHours(-1));
+            FormHarness.WriteFile(left + "/newer_right.txt", "left old", t.AddHours(-1));
+            FormHarness.WriteFile(right + "/newer_right.txt", "right new", t);
+            FormHarness.WriteFile(left + "/same.txt", "same", t);
+            FormHarness.WriteFile(right + "/same.txt", "same", t);
+            FormHarness.WriteFile(left + "/only_left.txt", "L", t);
+            FormHarness.WriteFile(right + "/only_right.txt", "R", t);
+            FormHarness.WriteFile(left + "/skip.tmp", "tmp", t);
+            FormHarness.WriteFile(left + "/excluded/a.txt", "a", t);
+            FormHarness.WriteFile(left + "/nested/deeper/n.txt", "nested new", t);
+            FormHarness.WriteFile(right + "/nested/deeper/n.txt", "nested old", t.AddDays(-1));
+            FormHarness.WriteFile(left + "/nested/excluded/e.txt", "e", t);
+            FormHarness.WriteFile(left + "/newdir/x.txt", "x", t);
+            FormHarness.WriteFile(right + "/onlyrightdir/r.txt", "r", t);
+        }
+
+        public void Dispose()
+        {
+            if (form != null)
+            {
+                form.Dispose();
+            }
+            harness.Dispose();
+            Directory.Delete(left, true);
+            Directory.Delete(right, true);
+        }
+
+        private SyncTask Task(int deleteNotExisted)
+        {
+            SyncTask task = new SyncTask();
+            task.TaskName = "pair";
+            task.FromFolder = left;
+            task.ToFolder = right;
+            task.Direction = 1;
+            task.deleteNotExistedInSource = deleteNotExisted;
+            task.excludedFileExtensions = ".tmp";
+            task.ExcludedFolders = "excluded";
+            task.ExcludedFoldersNumber = 1;
+            task.ToFtpUserName = "";
+            task.ToFtpPs = "";
+            task.FromUserName = "";
+            task.FromPs = "";
+            return task;
+        }
+
+        /// <summary>
+        /// Shows the main window with a project of the given tasks, the first one picked.
+        /// </summary>
+        private void Open(params SyncTask[] tasks)
+        {
+            SettingXml.EasySyncSettings = new SyncSettings();
+            SettingXml.EasySyncSettings.SyncTasks = new List<SyncTask>(tasks);
+            form = new FrmEasyFileSync();
+            form.Show();
+            ComboBox combo = FormHarness.Get<ComboBox>(form, "comboBoxProject");
+            foreach (SyncTask task in tasks)
+            {
+                combo.Items.Add(task.TaskName);
+            }
+            combo.SelectedIndex = tasks.Length - 1;
+            combo.SelectedIndex = 0;
+        }
+
+        private static DataRow Row(string name)
+        {
+            return GlobalFunctions.syncFileTable.Rows.Cast<DataRow>().Single(r => r["pureFileName"].ToString() == name);
+        }
+
+        private static bool Listed(string name)
+        {
+            return GlobalFunctions.syncFileTable.Rows.Cast<DataRow>().Any(r => r["pureFileName"].ToString() == name);
+        }
+
+        private Color RowColor(string name)
+        {
+            DataGridView grid = FormHarness.Get<DataGridView>(form, "dataGridView1");
+            int index = GlobalFunctions.syncFileTable.Rows.IndexOf(Row(name));
+            object value = grid.Rows[index].Cells["No"].FormattedValue;
+            return grid.Rows[index].DefaultCellStyle.BackColor;
+        }
+
+        [Fact]
+        public void Scan_ListsTheSelectedTask_WithTheRowColours()
+        {
+            Open(Task(1));
+            Assert.Equal(left, FormHarness.Get<TextBox>(form, "textBoxFrom").Text);
+
+            FormHarness.Click(form, "toolStripBtnSync_Click");
+            Application.DoEvents();
+
+            Assert.Equal('G', Row("newer_left.txt")["timeResult"]);
+            Assert.Equal('L', Row("newer_right.txt")["timeResult"]);
+            Assert.Equal('E', Row("same.txt")["timeResult"]);
+            Assert.False((bool)Row("only_left.txt")["found"]);
+            Assert.Equal('Y', Row("only_right.txt")["notExisted"]);
+            Assert.Equal('Y', Row("onlyrightdir")["notExisted"]);
+            Assert.Equal('G', Row("n.txt")["timeResult"]);
+            Assert.False((bool)Row("x.txt")["found"]);
+            Assert.Equal(ColorTranslator.FromHtml("#fc8d92"), RowColor("only_left.txt"));
+            Assert.Equal(ColorTranslator.FromHtml("#fced8d"), RowColor("newer_left.txt"));
+            Assert.Equal(ColorTranslator.FromHtml("#d8fdf8"), RowColor("newer_right.txt"));
+            Assert.Equal(ColorTranslator.FromHtml("#d89ff9"), RowColor("only_right.txt"));
+            Assert.True(FormHarness.Get<ToolStripButton>(form, "toolStripBtnSyncNow").Enabled);
+        }
+
+        [Fact]
+        public void ScanRules_SecondsSizeExclusionsShowChangedAndDestinationOnlyRows()
+        {
+            File.SetLastWriteTime(left + "/same.txt", t.AddMilliseconds(400));
+            FormHarness.WriteFile(left + "/bigger.txt", "bigger on the left", t);
+            FormHarness.WriteFile(right + "/bigger.txt", "small", t);
+            Open(Task(0));
+
+            FormHarness.Click(form, "toolStripBtnSync_Click");
+
+            Assert.Equal('E', Row("same.txt")["timeResult"]);
+            Assert.Equal('E', Row("bigger.txt")["timeResult"]);
+            Assert.Equal('G', Row("bigger.txt")["sizeResult"]);
+            Assert.Equal('S', Row("bigger.txt")["direction"]);
+            Assert.False(Listed("skip.tmp"));
+            Assert.False(Listed("a.txt"));
+            Assert.True(Listed("e.txt"));
+            Assert.False(Listed("only_right.txt"));
+            Assert.False(Listed("onlyrightdir"));
+
+            FormHarness.Get<CheckBox>(form, "chkShowChanged").Checked = true;
+            FormHarness.Click(form, "toolStripBtnSync_Click");
+
+            Assert.False(Listed("same.txt"));
+            Assert.True(Listed("newer_left.txt"));
+        }
+
+        [Fact]
+        public void SyncNow_CopiesCreatesDeletesAndWritesTheLog()
+        {
+            string logFolder = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "/EasyFileSync/log";
+            int logs = Directory.Exists(logFolder) ? Directory.GetFiles(logFolder).Length : 0;
+            Open(Task(1));
+            FormHarness.Click(form, "toolStripBtnSync_Click");
+
+            FormHarness.Click(form, "toolStripBtnSyncNow_Click");
+            Assert.True(FormHarness.Get<ToolStripButton>(form, "toolStripBtnStopSync").Visible);
+            Assert.True(FormHarness.WaitFor(() => !FormHarness.Get<bool>(form, "manualSyncing"), 20000));
+
+            Assert.Equal("left new", File.ReadAllText(right + "/newer_left.txt"));
+            Assert.Equal("right new", File.ReadAllText(right + "/newer_right.txt"));
+            Assert.Equal("L", File.ReadAllText(right + "/only_left.txt"));
+            Assert.Equal("x", File.ReadAllText(right + "/newdir/x.txt"));
+            Assert.Equal("nested new", File.ReadAllText(right + "/nested/deeper/n.txt"));
+            Assert.False(File.Exists(right + "/only_right.txt"));
+            Assert.False(Directory.Exists(right + "/onlyrightdir"));
+            Assert.False(File.Exists(right + "/skip.tmp"));
+            Assert.Equal("Succeeded", Row("only_left.txt")["synced"]);
+            Assert.Equal("Deleted", Row("only_right.txt")["synced"]);
+            Assert.False(FormHarness.Get<ToolStripButton>(form, "toolStripBtnStopSync").Visible);
+            Assert.True(FormHarness.Get<ToolStripButton>(form, "toolStripBtnScan").Enabled);
+            string log = Directory.GetFiles(logFolder).OrderBy(f => File.GetLastWriteTime(f)).Last();
+            Assert.Equal(logs + 1, Directory.GetFiles(logFolder).Length);
+            Assert.Contains("only_left.txt", File.ReadAllText(log));
+        }
+
+        [Fact]
+        public void Stop_CancelsTheRunningWorker()
+        {
+            Open(Task(0));
+            FormHarness.Click(form, "toolStripBtnSync_Click");
+            bool cancelled = false;
+            FormHarness.Get<System.ComponentModel.BackgroundWorker>(form, "backgroundWorker1").RunWorkerCompleted += (s, e) => cancelled = e.Cancelled;
+
+            FormHarness.Click(form, "toolStripBtnSyncNow_Click");
+            FormHarness.Click(form, "toolStripBtnStopSync_Click");
+
+            Assert.True(FormHarness.WaitFor(() => !FormHarness.Get<bool>(form, "manualSyncing"), 20000));
+            Assert.True(cancelled);
+        }
+
+        [Fact]
+        public void ScanAndSync_ScansThePickedTaskThenSyncsIt()
+        {
+            SyncTask other = Task(0);
+            other.TaskName = "other";
+            other.ToFolder = FormHarness.NewFolder();
+            Open(Task(0), other);
+            FormHarness.Get<ComboBox>(form, "comboBoxProject").SelectedIndex = 1;
+            Assert.Equal(other.ToFolder, FormHarness.Get<TextBox>(form, "textBoxTo").Text);
+
+            FormHarness.Click(form, "toolScanAndSync_Click");
+            Assert.True(FormHarness.WaitFor(() => !FormHarness.Get<bool>(form, "manualSyncing"), 20000));
+
+            Assert.Equal("L", File.ReadAllText(other.ToFolder + "/only_left.txt"));
+            Assert.False(File.Exists(right + "/only_left.txt"));
+            Directory.Delete(other.ToFolder, true);
+        }
+    }
+}
