@@ -1,8 +1,17 @@
 #!/usr/bin/env bash
-# Installs, builds and starts SmartFileNDbSync under Mono, in an Xvfb screen when no display is set.
+# Installs, builds, starts the stand-ins in stubs/ and SmartFileNDbSync under Mono, in an Xvfb
+# screen when no display is set.
 set -euo pipefail
 cd "$(dirname "$0")/.."
 bash scripts/setup.sh
+
+# The stand-ins the program talks to, on 127.0.0.1; they stop when the program ends.
+mkdir -p .run/webservice
+pids=""
+trap 'kill $pids 2>/dev/null' EXIT
+/usr/bin/python3 stubs/webservice/webservice.py --port 8731 --data .run/webservice \
+    --account demo@example.com:demo >.run/webservice.log 2>&1 &
+pids="$pids $!"
 
 export MONO_IOMAP=all
 exe=002_EasyFileSync/bin/Release/net48/SmartFileNDbSync.exe

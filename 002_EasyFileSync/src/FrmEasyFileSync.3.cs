@@ -381,6 +381,39 @@ namespace EasyFileSync
             }
         }
 
+        /// <summary>
+        /// Once the window is up, the update check and the ads run in the background.
+        /// </summary>
+        private void FrmEasyFileSync_Shown(object sender, EventArgs e)
+        {
+            GlobalFunctions.updateBackgroundWorker = new BackgroundWorker();
+            GlobalFunctions.updateBackgroundWorker.DoWork += delegate (object s, DoWorkEventArgs a) { a.Result = GsUpdate.checkUpdateAndDownload(GsUpdate.SoftwareId); };
+            GlobalFunctions.updateBackgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(updateBackgroundWorker_RunWorkerCompleted);
+            GlobalFunctions.updateBackgroundWorker.RunWorkerAsync();
+
+            GlobalFunctions.adsBackgroundWorker = new BackgroundWorker();
+            GlobalFunctions.adsBackgroundWorker.DoWork += delegate (object s, DoWorkEventArgs a) { a.Result = RaldeNo.RalbeMex.GetAds(GsUpdate.SoftwareId); };
+            GlobalFunctions.adsBackgroundWorker.RunWorkerCompleted += delegate (object s, RunWorkerCompletedEventArgs a) { adsLbl.Text = (string)a.Result; };
+            GlobalFunctions.adsBackgroundWorker.RunWorkerAsync();
+        }
+
+        /// <summary>
+        /// Tells the user of a downloaded update; a failed check goes to the program's log, and no
+        /// newer version says nothing.
+        /// </summary>
+        private void updateBackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            string rt = (string)e.Result;
+            if (rt.StartsWith("suc:"))
+            {
+                MessageBox.Show(string.Format("Version {0} of {1} has been downloaded to {2}", rt.Substring(4), GsUpdate.SoftwareName, GsUpdate.UpdatePath), "Update", MessageBoxButtons.OK, MessageBoxIcon.Information);
+            }
+            else if (rt.StartsWith("fail:"))
+            {
+                GsUpdate.WriteLog(" " + rt);
+            }
+        }
+
         internal void SyncScanedTask(bool openLogFile)
         {
             // A null or empty table means nothing was scanned, so there is nothing to sync and no

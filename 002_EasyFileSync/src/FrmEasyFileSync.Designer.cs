@@ -66,6 +66,7 @@ namespace EasyFileSync
             this.Synced = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.statusStrip1 = new System.Windows.Forms.StatusStrip();
             this.statusLbl = new System.Windows.Forms.ToolStripStatusLabel();
+            this.adsLbl = new System.Windows.Forms.ToolStripStatusLabel();
             this.backgroundWorker1 = new System.ComponentModel.BackgroundWorker();
             this.menuStrip1.SuspendLayout();
             this.toolStrip1.SuspendLayout();
@@ -403,7 +404,8 @@ namespace EasyFileSync
             // statusStrip1
             // 
             this.statusStrip1.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.statusLbl});
+            this.statusLbl,
+            this.adsLbl});
             this.statusStrip1.Location = new System.Drawing.Point(0, 539);
             this.statusStrip1.Name = "statusStrip1";
             this.statusStrip1.Size = new System.Drawing.Size(884, 22);
@@ -414,6 +416,13 @@ namespace EasyFileSync
             // 
             this.statusLbl.Name = "statusLbl";
             this.statusLbl.Size = new System.Drawing.Size(0, 17);
+            // 
+            // adsLbl
+            // 
+            this.adsLbl.Name = "adsLbl";
+            this.adsLbl.Size = new System.Drawing.Size(0, 17);
+            this.adsLbl.Spring = true;
+            this.adsLbl.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
             // 
             // backgroundWorker1
             // 
@@ -436,6 +445,7 @@ namespace EasyFileSync
             this.Name = "FrmEasyFileSync";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "Smart File and Db Sync";
+            this.Shown += new System.EventHandler(this.FrmEasyFileSync_Shown);
             this.menuStrip1.ResumeLayout(false);
             this.menuStrip1.PerformLayout();
             this.toolStrip1.ResumeLayout(false);
@@ -490,6 +500,7 @@ namespace EasyFileSync
         private System.Windows.Forms.DataGridViewTextBoxColumn Synced;
         private System.Windows.Forms.StatusStrip statusStrip1;
         private System.Windows.Forms.ToolStripStatusLabel statusLbl;
+        private System.Windows.Forms.ToolStripStatusLabel adsLbl;
         private System.ComponentModel.BackgroundWorker backgroundWorker1;
 
         private System.Drawing.Color colorNewer;

@@ -8,13 +8,15 @@ namespace SmartFileNDbSync.Tests
     /// <summary>
     /// The trial check as Main runs it, on this machine's GSData.dll (kept aside and put back).
     /// </summary>
+    [Collection("web service")]
     public class LicenceTests : IDisposable
     {
         private readonly string path = GsCheckLicense.DataFilePath;
         private readonly byte[] saved;
 
-        public LicenceTests()
+        public LicenceTests(WebServiceFixture fixture)
         {
+            RaldeNo.RalbeMex.web_service_uri = fixture.BaseUri;
             saved = File.Exists(path) ? File.ReadAllBytes(path) : null;
             File.Delete(path);
         }
@@ -72,20 +74,11 @@ namespace SmartFileNDbSync.Tests
         [Fact]
         public void RefusedActivation_LeavesTheCopyOnTrial()
         {
-            string uri = RaldeNo.RalbeMex.web_service_uri;
-            RaldeNo.RalbeMex.web_service_uri = "http://127.0.0.1:9/WcfWebService.svc/v2";
-            try
-            {
-                string answer = GsCheckLicense.Activate("AAAA-BBBB-CCCC");
+            string answer = GsCheckLicense.Activate("AAAA-BBBB-CCCC");
 
-                Assert.StartsWith("Fail", answer);
-                Assert.Equal(30, GsCheckLicense.CheckTrialDays());
-                Assert.Equal("", GsCheckLicense.ReadSaleId());
-            }
-            finally
-            {
-                RaldeNo.RalbeMex.web_service_uri = uri;
-            }
+            Assert.StartsWith("Fail", answer);
+            Assert.Equal(30, GsCheckLicense.CheckTrialDays());
+            Assert.Equal("", GsCheckLicense.ReadSaleId());
         }
     }
 }
