@@ -12,6 +12,9 @@ trap 'kill $pids 2>/dev/null' EXIT
 /usr/bin/python3 stubs/webservice/webservice.py --port 8731 --data .run/webservice \
     --account demo@example.com:demo >.run/webservice.log 2>&1 &
 pids="$pids $!"
+/usr/bin/python3 stubs/sqlserver/sqlserver.py --port 14330 --user sa --password Stand-in1 \
+    --databases sales,stock >.run/sqlserver.log 2>&1 &
+pids="$pids $!"
 
 export MONO_IOMAP=all
 exe=002_EasyFileSync/bin/Release/net48/SmartFileNDbSync.exe

@@ -338,8 +338,8 @@ namespace EasyFileSync
             GlobalFunctions.currentSyncTask.TaskNo = SettingXml.EasyDbSyncSettings.backupSqlDbTasks[DbTaskIndex].TaskNo;
 
             GlobalFunctions.currentSyncTask.ToFolder = SettingXml.EasyDbSyncSettings.backupSqlDbTasks[DbTaskIndex].SyncFolder;
-            GlobalFunctions.currentSyncTask.ToFtpPs = SettingXml.EasyDbSyncSettings.backupSqlDbTasks[DbTaskIndex].SyncRemoteUserName;
-            GlobalFunctions.currentSyncTask.ToFtpUserName = SettingXml.EasyDbSyncSettings.backupSqlDbTasks[DbTaskIndex].SyncRemotePin;
+            GlobalFunctions.currentSyncTask.ToFtpPs = SettingXml.EasyDbSyncSettings.backupSqlDbTasks[DbTaskIndex].SyncRemotePin;
+            GlobalFunctions.currentSyncTask.ToFtpUserName = SettingXml.EasyDbSyncSettings.backupSqlDbTasks[DbTaskIndex].SyncRemoteUserName;
 
             ScanAndSync scanAndSync = new ScanAndSync();
             // The sync step runs only when the scan returns an empty string; otherwise the scan

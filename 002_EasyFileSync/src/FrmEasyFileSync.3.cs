@@ -291,7 +291,14 @@ namespace EasyFileSync
         /// </summary>
         private void backgroundWorker1_DoWork(object sender, DoWorkEventArgs e)
         {
-            SyncScanedTask(true);
+            if ((string)e.Argument == "begin")
+            {
+                SyncScanedTask(true);
+            }
+            else
+            {
+                e.Result = DoDatabaseBackups((string)e.Argument == "schedule");
+            }
             e.Cancel = backgroundWorker1.CancellationPending;
         }
 
@@ -305,6 +312,10 @@ namespace EasyFileSync
             if (e.Error != null)
             {
                 MessageBox.Show("Sync failed: " + e.Error.Message);
+            }
+            else if (!e.Cancelled && e.Result != null)
+            {
+                ShowDatabaseBackupResult((string[])e.Result);
             }
             // Bound again so the grid shows the Synced results.
             dataGridView1.DataSource = null;
@@ -411,6 +422,101 @@ namespace EasyFileSync
             else if (rt.StartsWith("fail:"))
             {
                 GsUpdate.WriteLog(" " + rt);
+            }
+        }
+
+        private void DbBackupToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            OpenFileDialog dialog = new OpenFileDialog();
+            dialog.DefaultExt = "*.xml";
+            dialog.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+            if (dialog.ShowDialog() == DialogResult.OK)
+            {
+                OpenDbBackupProject(dialog.FileName);
+            }
+            dialog.Dispose();
+        }
+
+        /// <summary>
+        /// Loads a database backup project and backs up each of its tasks now; while it is loaded,
+        /// the timer runs its schedule.
+        /// </summary>
+        private void OpenDbBackupProject(string fileName)
+        {
+            if (backgroundWorker1.IsBusy)
+            {
+                return;
+            }
+            SettingXml.EasyDbSyncSettings = new BackupSettingsSqlDb();
+            SettingXml.EasyDbSyncSettings.ProjectFileName = fileName;
+            SettingXml.EasyDbSyncSettings.ProjectName = "";
+            SettingXml.EasyDbSyncSettings.backupSqlDbTasks = new List<BackupSqlDbTask>();
+            try
+            {
+                SettingXml.ReadSettings(ref SettingXml.EasyDbSyncSettings);
+            }
+            catch (Exception exc)
+            {
+                SettingXml.EasyDbSyncSettings = null;
+                timerDbBackup.Enabled = false;
+                MessageBox.Show(exc.Message);
+                return;
+            }
+            manualSyncing = true;
+            this.toolStripBtnStopSync.Visible = true;
+            this.toolScanAndSync.Enabled = false;
+            this.toolStripBtnSyncNow.Enabled = false;
+            this.toolStripBtnScan.Enabled = false;
+            GlobalFunctions.syncBackgroundWorker = this.backgroundWorker1;
+            this.backgroundWorker1.RunWorkerAsync("backup");
+            timerDbBackup.Enabled = true;
+        }
+
+        private void timerDbBackup_Tick(object sender, EventArgs e)
+        {
+            if (!backgroundWorker1.IsBusy && SettingXml.EasyDbSyncSettings != null)
+            {
+                GlobalFunctions.syncBackgroundWorker = this.backgroundWorker1;
+                this.backgroundWorker1.RunWorkerAsync("schedule");
+            }
+        }
+
+        /// <summary>
+        /// Runs on the worker: every task of the loaded project now, or the schedule. Returns the
+        /// kind of run and what the backups gave back.
+        /// </summary>
+        private string[] DoDatabaseBackups(bool bySchedule)
+        {
+            string ret = "";
+            using (DbBackupSync dbBackupSync = new DbBackupSync())
+            {
+                if (bySchedule)
+                {
+                    ret = dbBackupSync.DoBackupAndSyncBySchedule();
+                }
+                else
+                {
+                    for (int i = 0; i < SettingXml.EasyDbSyncSettings.backupSqlDbTasks.Count; i++)
+                    {
+                        SettingXml.SelectedDbTaskIndex = i;
+                        SettingXml.DbNames = new List<string>(SettingXml.EasyDbSyncSettings.backupSqlDbTasks[i].DbNames.Split(','));
+                        ret += dbBackupSync.DoBackupAndSync();
+                    }
+                }
+            }
+            return new string[] { bySchedule ? "schedule" : "backup", ret };
+        }
+
+        private void ShowDatabaseBackupResult(string[] result)
+        {
+            if (result[0] == "backup")
+            {
+                MessageBox.Show(result[1].Length > 0 ? result[1] : "The databases are backed up and synced.", "Database backup");
+            }
+            else if (result[1].Length > 0)
+            {
+                statusLbl.Text = "Scheduled database backup: " + result[1];
+                GsUpdate.WriteLog(" " + result[1]);
             }
         }
 

@@ -34,6 +34,7 @@ namespace EasyFileSync
             this.NewToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.OpenToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.EditToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.DbBackupToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.toolStripMenuSeparator1 = new System.Windows.Forms.ToolStripSeparator();
             this.exitToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.toolStrip1 = new System.Windows.Forms.ToolStrip();
@@ -68,6 +69,7 @@ namespace EasyFileSync
             this.statusLbl = new System.Windows.Forms.ToolStripStatusLabel();
             this.adsLbl = new System.Windows.Forms.ToolStripStatusLabel();
             this.backgroundWorker1 = new System.ComponentModel.BackgroundWorker();
+            this.timerDbBackup = new System.Windows.Forms.Timer(this.components);
             this.menuStrip1.SuspendLayout();
             this.toolStrip1.SuspendLayout();
             this.panel1.SuspendLayout();
@@ -92,6 +94,7 @@ namespace EasyFileSync
             this.NewToolStripMenuItem,
             this.OpenToolStripMenuItem,
             this.EditToolStripMenuItem,
+            this.DbBackupToolStripMenuItem,
             this.toolStripMenuSeparator1,
             this.exitToolStripMenuItem});
             this.fileToolStripMenuItem.Name = "fileToolStripMenuItem";
@@ -119,6 +122,13 @@ namespace EasyFileSync
             this.EditToolStripMenuItem.Size = new System.Drawing.Size(200, 22);
             this.EditToolStripMenuItem.Text = "&Edit project...";
             this.EditToolStripMenuItem.Click += new System.EventHandler(this.toolStripBtnEdit_Click);
+            // 
+            // DbBackupToolStripMenuItem
+            // 
+            this.DbBackupToolStripMenuItem.Name = "DbBackupToolStripMenuItem";
+            this.DbBackupToolStripMenuItem.Size = new System.Drawing.Size(200, 22);
+            this.DbBackupToolStripMenuItem.Text = "&Database backup project...";
+            this.DbBackupToolStripMenuItem.Click += new System.EventHandler(this.DbBackupToolStripMenuItem_Click);
             // 
             // toolStripMenuSeparator1
             // 
@@ -431,6 +441,11 @@ namespace EasyFileSync
             this.backgroundWorker1.DoWork += new System.ComponentModel.DoWorkEventHandler(this.backgroundWorker1_DoWork);
             this.backgroundWorker1.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler(this.backgroundWorker1_RunWorkerCompleted);
             // 
+            // timerDbBackup
+            // 
+            this.timerDbBackup.Interval = 60000;
+            this.timerDbBackup.Tick += new System.EventHandler(this.timerDbBackup_Tick);
+            // 
             // FrmEasyFileSync
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
@@ -502,6 +517,8 @@ namespace EasyFileSync
         private System.Windows.Forms.ToolStripStatusLabel statusLbl;
         private System.Windows.Forms.ToolStripStatusLabel adsLbl;
         private System.ComponentModel.BackgroundWorker backgroundWorker1;
+        private System.Windows.Forms.ToolStripMenuItem DbBackupToolStripMenuItem;
+        private System.Windows.Forms.Timer timerDbBackup;
 
         private System.Drawing.Color colorNewer;
         private System.Drawing.Color colorOlder;

@@ -937,9 +937,9 @@ namespace EasyFileSync
             var desexisted1 = new bool[tempList.Length];
             for (i = 0; i < tempList.Length; i++)
             {
-                // Folder names are cut to their relative form and lowercased here, so the matching
-                // below and the recursion paths use lowercase names.
-                tempList[i] = tempList[i].Substring(to.Length+1).ToLower();
+                // Folder names are cut to their relative form; the matching below compares them
+                // lowercased, and the recursion paths keep their case.
+                tempList[i] = tempList[i].Substring(to.Length+1);
                 desexisted1[i] = true;
             }
 
@@ -963,9 +963,8 @@ namespace EasyFileSync
                 lowerCasedFoldername=foldername.ToLower();
                 if (level == 0 && n > 0)
                 {
-                    // Only top-level folders are excluded. Source names keep their case here,
-                    // while destination names below are already lowercased, so the two checks can
-                    // disagree for mixed-case entries.
+                    // Only top-level folders are excluded, by name with its case, here and for
+                    // the destination names below.
                     if (currentSyncTask.ExcludedFolders.IndexOf(foldername) >= 0)
                     {
                         continue;
@@ -990,7 +989,7 @@ namespace EasyFileSync
 
                 for (i = 0; i < tempList.Length; i++)
                 {
-                    if (lowerCasedFoldername == tempList[i])
+                    if (lowerCasedFoldername == tempList[i].ToLower())
                     {
                         newcpuRow["found"] = true;
                         desexisted1[i] = false;
@@ -1004,8 +1003,6 @@ namespace EasyFileSync
                         //Existed almost the same folder, scan all its files and its sub-directors
                         int tableCount1 = syncFileTable.Rows.Count;
 
-                        // The lowercase name is used in the destination path, which works on
-                        // Windows' case-insensitive file systems.
                         ScanFilesIntoTable(fullpath, to + "\\" + tempList[i],
                             (short)(level + 1), indexExcluded, bothDirection);
 

@@ -642,12 +642,13 @@ namespace EasyFileSync
             {
                string[] folders1 = System.IO.Directory.GetDirectories(from, "*", System.IO.SearchOption.TopDirectoryOnly);
                string[] folders2 = System.IO.Directory.GetDirectories(to, "*", System.IO.SearchOption.TopDirectoryOnly);
-               // The flag array is reused for subfolders. Destination names are stored lower-cased
-               // and relative, so matching is case-insensitive.
+               // The flag array is reused for subfolders. Destination names are stored relative, in
+               // their own case for the paths, and compared lower-cased, so matching is
+               // case-insensitive.
                IsLastSyncFile = new bool[folders2.Length];
                for (int k = 0; k < folders2.Length; k++)
                {
-                   folders2[k] = folders2[k].Substring(to.Length + 1).ToLower();
+                   folders2[k] = folders2[k].Substring(to.Length + 1);
                    IsLastSyncFile[k] = true;
                }
                int excludedFoldersCounter = 0;
@@ -666,8 +667,7 @@ namespace EasyFileSync
                         String f2 = f.Substring(from.Length + 1);
                         samefile = f2.ToLower();
 
-                        // The source side checks ExcludedFolders with the name in its original
-                        // case, while the destination-only check below uses the lower-cased name.
+                        // Both sides check ExcludedFolders with the name in its original case.
                         if (level == 0 && excludedFoldersCounter > 0 && GlobalFunctions.currentSyncTask.ExcludedFolders.IndexOf(f2) > -1)
                         {
                             continue;
@@ -691,7 +691,7 @@ namespace EasyFileSync
 
                         for (int i = 0; i < folders2.Length; i++)
                         {
-                            if (samefile == folders2[i])
+                            if (samefile == folders2[i].ToLower())
                             {
                                 dr["found"] = true;
                                 IsLastSyncFile[i] = false;
@@ -736,8 +736,6 @@ namespace EasyFileSync
                         {
                             if (IsLastSyncFile[i])
                             {
-                                // This check compares the lower-cased name against
-                                // ExcludedFolders.
                                 if (level == 0 && excludedFoldersCounter > 0 && GlobalFunctions.currentSyncTask.ExcludedFolders.IndexOf(folders2[i]) > -1)
                                 {
                                     continue;

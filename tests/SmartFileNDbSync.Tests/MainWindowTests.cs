@@ -33,11 +33,11 @@ namespace SmartFileNDbSync.Tests
             FormHarness.WriteFile(right + "/only_right.txt", "R", t);
             FormHarness.WriteFile(left + "/skip.tmp", "tmp", t);
             FormHarness.WriteFile(left + "/excluded/a.txt", "a", t);
-            FormHarness.WriteFile(left + "/nested/deeper/n.txt", "nested new", t);
-            FormHarness.WriteFile(right + "/nested/deeper/n.txt", "nested old", t.AddDays(-1));
-            FormHarness.WriteFile(left + "/nested/excluded/e.txt", "e", t);
+            FormHarness.WriteFile(left + "/Nested/Deeper/n.txt", "nested new", t);
+            FormHarness.WriteFile(right + "/Nested/Deeper/n.txt", "nested old", t.AddDays(-1));
+            FormHarness.WriteFile(left + "/Nested/excluded/e.txt", "e", t);
             FormHarness.WriteFile(left + "/newdir/x.txt", "x", t);
-            FormHarness.WriteFile(right + "/onlyrightdir/r.txt", "r", t);
+            FormHarness.WriteFile(right + "/OnlyRightDir/r.txt", "r", t);
         }
 
         public void Dispose()
@@ -119,7 +119,7 @@ namespace SmartFileNDbSync.Tests
             Assert.Equal('E', Row("same.txt")["timeResult"]);
             Assert.False((bool)Row("only_left.txt")["found"]);
             Assert.Equal('Y', Row("only_right.txt")["notExisted"]);
-            Assert.Equal('Y', Row("onlyrightdir")["notExisted"]);
+            Assert.Equal('Y', Row("OnlyRightDir")["notExisted"]);
             Assert.Equal('G', Row("n.txt")["timeResult"]);
             Assert.False((bool)Row("x.txt")["found"]);
             Assert.Equal(ColorTranslator.FromHtml("#fc8d92"), RowColor("only_left.txt"));
@@ -147,7 +147,7 @@ namespace SmartFileNDbSync.Tests
             Assert.False(Listed("a.txt"));
             Assert.True(Listed("e.txt"));
             Assert.False(Listed("only_right.txt"));
-            Assert.False(Listed("onlyrightdir"));
+            Assert.False(Listed("OnlyRightDir"));
 
             FormHarness.Get<CheckBox>(form, "chkShowChanged").Checked = true;
             FormHarness.Click(form, "toolStripBtnSync_Click");
@@ -172,9 +172,9 @@ namespace SmartFileNDbSync.Tests
             Assert.Equal("right new", File.ReadAllText(right + "/newer_right.txt"));
             Assert.Equal("L", File.ReadAllText(right + "/only_left.txt"));
             Assert.Equal("x", File.ReadAllText(right + "/newdir/x.txt"));
-            Assert.Equal("nested new", File.ReadAllText(right + "/nested/deeper/n.txt"));
+            Assert.Equal("nested new", File.ReadAllText(right + "/Nested/Deeper/n.txt"));
             Assert.False(File.Exists(right + "/only_right.txt"));
-            Assert.False(Directory.Exists(right + "/onlyrightdir"));
+            Assert.False(Directory.Exists(right + "/OnlyRightDir"));
             Assert.False(File.Exists(right + "/skip.tmp"));
             Assert.Equal("Succeeded", Row("only_left.txt")["synced"]);
             Assert.Equal("Deleted", Row("only_right.txt")["synced"]);
