@@ -4,7 +4,7 @@ set -euo pipefail
 cd "$(dirname "$0")/.."
 
 need=""
-for p in mono-devel xvfb xauth; do
+for p in mono-devel xvfb xauth python3 python3-pyftpdlib gcc; do
     dpkg -s "$p" >/dev/null 2>&1 || need="$need $p"
 done
 if [ -n "$need" ]; then
@@ -13,3 +13,8 @@ if [ -n "$need" ]; then
 fi
 
 dotnet build SmartFileNDbSync.slnx -c Release -nologo -v q
+
+# The mpr.dll stand-in (stubs/mpr). Mono finds libmpr.so for mpr.dll next to the program; the
+# tests run a shadow copy of it elsewhere and find it through LD_LIBRARY_PATH=stubs/mpr.
+bash stubs/mpr/build.sh
+cp stubs/mpr/libmpr.so 002_EasyFileSync/bin/Release/net48/

@@ -17,6 +17,10 @@ pids="$pids $!"
 pids="$pids $!"
 
 export MONO_IOMAP=all
+# The mpr.dll stand-in (stubs/mpr) accepts this one account for \\server\share folders; with
+# MONO_IOMAP=all, \\localhost\share\... is the folder /localhost/share/...
+export MPR_STUB_USER=demo MPR_STUB_PASSWORD=demo
+mkdir -p /localhost/share
 exe=002_EasyFileSync/bin/Release/net48/SmartFileNDbSync.exe
 if [ -n "${DISPLAY:-}" ]; then
     mono "$exe"

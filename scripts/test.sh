@@ -5,6 +5,8 @@ cd "$(dirname "$0")/.."
 bash scripts/setup.sh
 
 export MONO_IOMAP=all
+# The tests run a shadow copy of SmartFileNDbSync.exe, so Mono finds the mpr.dll stand-in here.
+export LD_LIBRARY_PATH="$PWD/stubs/mpr"
 runner="$HOME/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 out=$(mktemp)
 set +e

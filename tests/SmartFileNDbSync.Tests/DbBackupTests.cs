@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using EasyFileSync;
 using IxneLorWcfService;
 using Xunit;
@@ -87,30 +88,38 @@ namespace SmartFileNDbSync.Tests
                 || harness.AllMessages().Contains("Connected to database server failed"), 5000), harness.AllMessages());
         }
 
-        private string[] Backups(string task, string sub)
+        private string[] Backups(string task)
         {
-            string path = folder + "/" + task + sub + "/Hourly";
+            string path = folder + "/" + task + "/Hourly";
             return Directory.Exists(path) ? Directory.GetFiles(path, "*.bak") : new string[0];
         }
 
         [Fact]
-        public void BackupProject_BacksUpEachDatabase_CleansOldBackups_AndSyncsTheFolder()
+        public void BackupProject_BacksUpEachDatabase_CleansOldBackups_AndSyncsToAShare()
         {
+            string share = "/localhost/share/" + Path.GetFileName(folder);
             foreach (string sub in new string[] { "Daily", "Monthly", "Yearly" })
             {
                 Directory.CreateDirectory(folder + "/one/" + sub);
             }
             FormHarness.WriteFile(folder + "/one/Hourly/old_2601010000.bak", "old", DateTime.Now.AddHours(-3));
-            FormHarness.WriteFile(folder + "/one-synced/Hourly/old_2601010000.bak", "old", DateTime.Now.AddHours(-3));
+            FormHarness.WriteFile(share + "/Hourly/old_2601010000.bak", "old", DateTime.Now.AddHours(-3));
+            Environment.SetEnvironmentVariable("MPR_STUB_USER", "shareuser");
+            Environment.SetEnvironmentVariable("MPR_STUB_PASSWORD", "sharepass");
+            BackupSqlDbTask task = Task("one", "sales,stock", SqlServerFixture.Password);
+            task.SyncFolder = @"\\localhost\share\" + Path.GetFileName(folder);
+            task.SyncRemoteUserName = GSEncryption.Encrypt("shareuser");
+            task.SyncRemotePin = GSEncryption.Encrypt("sharepass");
 
-            Run(Task("one", "sales,stock", SqlServerFixture.Password));
+            Run(task);
+            string[] synced = Directory.GetFiles(share + "/Hourly");
+            Directory.Delete(share, true);
 
             Assert.Contains("The databases are backed up and synced.", harness.AllMessages());
-            Assert.Equal(2, Backups("one", "").Length);
-            Assert.Contains(Backups("one", ""), f => Path.GetFileName(f).StartsWith("sales_"));
-            Assert.Contains(Backups("one", ""), f => Path.GetFileName(f).StartsWith("stock_"));
-            Assert.Equal(2, Backups("one", "-synced").Length);
-            Assert.False(File.Exists(folder + "/one-synced/Hourly/old_2601010000.bak"));
+            Assert.Equal(2, Backups("one").Length);
+            Assert.Contains(Backups("one"), f => Path.GetFileName(f).StartsWith("sales_"));
+            Assert.Contains(Backups("one"), f => Path.GetFileName(f).StartsWith("stock_"));
+            Assert.Equal(Backups("one").Select(Path.GetFileName).OrderBy(f => f), synced.Select(Path.GetFileName).OrderBy(f => f));
         }
 
         [Fact]
@@ -121,8 +130,8 @@ namespace SmartFileNDbSync.Tests
             string messages = harness.AllMessages();
             Assert.Contains("nosuch\r\nConnected to database server failed: Database 'nosuch' does not exist", messages);
             Assert.Contains("stock\r\nConnected to database server failed: Login failed for user 'backup'.", messages);
-            Assert.Single(Backups("one", ""));
-            Assert.Empty(Backups("two", ""));
+            Assert.Single(Backups("one"));
+            Assert.Empty(Backups("two"));
         }
 
         [Fact]
@@ -131,18 +140,18 @@ namespace SmartFileNDbSync.Tests
             Run(Task("one", "sales", SqlServerFixture.Password));
             Assert.True(FormHarness.Get<System.Windows.Forms.Timer>(form, "timerDbBackup").Enabled);
 
-            foreach (string f in Backups("one", ""))
+            foreach (string f in Backups("one"))
             {
                 File.Delete(f);
             }
             FormHarness.Click(form, "timerDbBackup_Tick");
             Assert.True(FormHarness.WaitFor(() => !FormHarness.Get<System.ComponentModel.BackgroundWorker>(form, "backgroundWorker1").IsBusy, 30000));
-            Assert.Single(Backups("one", ""));
+            Assert.Single(Backups("one"));
 
-            File.Delete(Backups("one", "")[0]);
+            File.Delete(Backups("one")[0]);
             FormHarness.Click(form, "timerDbBackup_Tick");
             Assert.True(FormHarness.WaitFor(() => !FormHarness.Get<System.ComponentModel.BackgroundWorker>(form, "backgroundWorker1").IsBusy, 30000));
-            Assert.Empty(Backups("one", ""));
+            Assert.Empty(Backups("one"));
         }
     }
 }

@@ -4,6 +4,7 @@ using System.IO;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using EasyFileSync;
 
 namespace SmartFileNDbSync.Tests
 {
@@ -115,6 +116,43 @@ namespace SmartFileNDbSync.Tests
                 Thread.Sleep(20);
             }
             return true;
+        }
+
+        /// <summary>
+        /// A task from one folder to another with no options, its credentials empty.
+        /// </summary>
+        public static SyncTask NewTask(string name, string from, string to)
+        {
+            SyncTask task = new SyncTask();
+            task.TaskName = name;
+            task.FromFolder = from;
+            task.ToFolder = to;
+            task.Direction = 1;
+            task.excludedFileExtensions = "";
+            task.ExcludedFolders = "";
+            task.ToFtpUserName = "";
+            task.ToFtpPs = "";
+            task.FromUserName = "";
+            task.FromPs = "";
+            return task;
+        }
+
+        /// <summary>
+        /// Shows the main window with a project of these tasks, the first one picked.
+        /// </summary>
+        public static FrmEasyFileSync OpenMainWindow(params SyncTask[] tasks)
+        {
+            SettingXml.EasySyncSettings = new SyncSettings();
+            SettingXml.EasySyncSettings.SyncTasks = new List<SyncTask>(tasks);
+            FrmEasyFileSync form = new FrmEasyFileSync();
+            form.Show();
+            ComboBox combo = Get<ComboBox>(form, "comboBoxProject");
+            foreach (SyncTask task in tasks)
+            {
+                combo.Items.Add(task.TaskName);
+            }
+            combo.SelectedIndex = 0;
+            return form;
         }
 
         public static string NewFolder()

@@ -53,38 +53,17 @@ namespace SmartFileNDbSync.Tests
 
         private SyncTask Task(int deleteNotExisted)
         {
-            SyncTask task = new SyncTask();
-            task.TaskName = "pair";
-            task.FromFolder = left;
-            task.ToFolder = right;
-            task.Direction = 1;
+            SyncTask task = FormHarness.NewTask("pair", left, right);
             task.deleteNotExistedInSource = deleteNotExisted;
             task.excludedFileExtensions = ".tmp";
             task.ExcludedFolders = "excluded";
             task.ExcludedFoldersNumber = 1;
-            task.ToFtpUserName = "";
-            task.ToFtpPs = "";
-            task.FromUserName = "";
-            task.FromPs = "";
             return task;
         }
 
-        /// <summary>
-        /// Shows the main window with a project of the given tasks, the first one picked.
-        /// </summary>
         private void Open(params SyncTask[] tasks)
         {
-            SettingXml.EasySyncSettings = new SyncSettings();
-            SettingXml.EasySyncSettings.SyncTasks = new List<SyncTask>(tasks);
-            form = new FrmEasyFileSync();
-            form.Show();
-            ComboBox combo = FormHarness.Get<ComboBox>(form, "comboBoxProject");
-            foreach (SyncTask task in tasks)
-            {
-                combo.Items.Add(task.TaskName);
-            }
-            combo.SelectedIndex = tasks.Length - 1;
-            combo.SelectedIndex = 0;
+            form = FormHarness.OpenMainWindow(tasks);
         }
 
         private static DataRow Row(string name)
