@@ -12,6 +12,10 @@ trap 'kill $pids 2>/dev/null' EXIT
 /usr/bin/python3 stubs/webservice/webservice.py --port 8731 --data .run/webservice \
     --account demo@example.com:demo >.run/webservice.log 2>&1 &
 pids="$pids $!"
+mkdir -p .run/ftp/home
+/usr/bin/python3 stubs/ftp/ftpserver.py --port 2121 --passive-ports 30000-30009 \
+    --user demo --password demo --home .run/ftp/home >.run/ftp/ftp.log 2>&1 &
+pids="$pids $!"
 /usr/bin/python3 stubs/sqlserver/sqlserver.py --port 14330 --user sa --password Stand-in1 \
     --databases sales,stock >.run/sqlserver.log 2>&1 &
 pids="$pids $!"

@@ -275,7 +275,7 @@ namespace EasyFileSync
                 }
                 else
                 {
-                    err = FtpHandler.CreateDirectoryOnFtp(toFolder, GlobalFunctions.currentSyncTask.ToFtpUserName, GlobalFunctions.currentSyncTask.ToFtpPs);
+                    err = FtpHandler.RemoveDirectoryOnFtp(toFolder, GlobalFunctions.currentSyncTask.ToFtpUserName, GlobalFunctions.currentSyncTask.ToFtpPs);
                     toFolder = toFolder.Substring(0, toFolder.LastIndexOf('/'));
                 }
 

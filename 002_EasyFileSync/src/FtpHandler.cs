@@ -20,6 +20,11 @@ namespace EasyFileSync
             return SendCommand(url, WebRequestMethods.Ftp.DeleteFile, userName, ps);
         }
 
+        public static string RemoveDirectoryOnFtp(string url, string userName, string ps)
+        {
+            return SendCommand(url, WebRequestMethods.Ftp.RemoveDirectory, userName, ps);
+        }
+
         private static string SendCommand(string url, string method, string userName, string ps)
         {
             try
