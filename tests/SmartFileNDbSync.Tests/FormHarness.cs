@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -153,6 +155,19 @@ namespace SmartFileNDbSync.Tests
             }
             combo.SelectedIndex = 0;
             return form;
+        }
+
+        /// <summary>
+        /// The scanned row of a file or folder.
+        /// </summary>
+        public static DataRow Row(string name)
+        {
+            return GlobalFunctions.syncFileTable.Rows.Cast<DataRow>().Single(r => r["pureFileName"].ToString() == name);
+        }
+
+        public static bool Listed(string name)
+        {
+            return GlobalFunctions.syncFileTable.Rows.Cast<DataRow>().Any(r => r["pureFileName"].ToString() == name);
         }
 
         public static string NewFolder()

@@ -69,16 +69,6 @@ namespace SmartFileNDbSync.Tests
             form = FormHarness.OpenMainWindow(task);
         }
 
-        private static DataRow Row(string name)
-        {
-            return GlobalFunctions.syncFileTable.Rows.Cast<DataRow>().Single(r => r["pureFileName"].ToString() == name);
-        }
-
-        private static bool Listed(string name)
-        {
-            return GlobalFunctions.syncFileTable.Rows.Cast<DataRow>().Any(r => r["pureFileName"].ToString() == name);
-        }
-
         [Fact]
         public void Scan_ComparesTheLocalFolderWithTheServer()
         {
@@ -88,22 +78,22 @@ namespace SmartFileNDbSync.Tests
             FormHarness.Click(form, "toolStripBtnSync_Click");
 
             Assert.DoesNotContain("failed", harness.AllMessages());
-            Assert.False((bool)Row("new.txt")["found"]);
-            Assert.Equal('G', Row("new.txt")["timeResult"]);
-            Assert.Equal('E', Row("changed.txt")["timeResult"]);
-            Assert.Equal('G', Row("changed.txt")["sizeResult"]);
-            Assert.Equal("25 > 3", Row("changed.txt")["size"]);
-            Assert.Equal('E', Row("same.txt")["timeResult"]);
-            Assert.Equal('E', Row("same.txt")["sizeResult"]);
-            Assert.False(Listed("skip.tmp"));
-            Assert.False(Listed("old.tmp"));
-            Assert.True((bool)Row("nested")["found"]);
-            Assert.Equal('G', Row("inner.txt")["timeResult"]);
-            Assert.False((bool)Row("deeper")["found"]);
-            Assert.Equal((short)2, Row("d.txt")["dirLevel"]);
-            Assert.Equal('Y', Row("gone.txt")["notExisted"]);
-            Assert.Equal('Y', Row("emptydir")["notExisted"]);
-            Assert.Equal('Y', Row("emptydir")["isDir"]);
+            Assert.False((bool)FormHarness.Row("new.txt")["found"]);
+            Assert.Equal('G', FormHarness.Row("new.txt")["timeResult"]);
+            Assert.Equal('E', FormHarness.Row("changed.txt")["timeResult"]);
+            Assert.Equal('G', FormHarness.Row("changed.txt")["sizeResult"]);
+            Assert.Equal("25 > 3", FormHarness.Row("changed.txt")["size"]);
+            Assert.Equal('E', FormHarness.Row("same.txt")["timeResult"]);
+            Assert.Equal('E', FormHarness.Row("same.txt")["sizeResult"]);
+            Assert.False(FormHarness.Listed("skip.tmp"));
+            Assert.False(FormHarness.Listed("old.tmp"));
+            Assert.True((bool)FormHarness.Row("nested")["found"]);
+            Assert.Equal('G', FormHarness.Row("inner.txt")["timeResult"]);
+            Assert.False((bool)FormHarness.Row("deeper")["found"]);
+            Assert.Equal((short)2, FormHarness.Row("d.txt")["dirLevel"]);
+            Assert.Equal('Y', FormHarness.Row("gone.txt")["notExisted"]);
+            Assert.Equal('Y', FormHarness.Row("emptydir")["notExisted"]);
+            Assert.Equal('Y', FormHarness.Row("emptydir")["isDir"]);
             Assert.True(FormHarness.Get<ToolStripButton>(form, "toolStripBtnSyncNow").Enabled);
         }
 
@@ -128,10 +118,10 @@ namespace SmartFileNDbSync.Tests
             Assert.True(File.Exists(remote + "/old.tmp"));
             Assert.False(File.Exists(remote + "/gone.txt"));
             Assert.False(Directory.Exists(remote + "/emptydir"));
-            Assert.Equal("Succeeded", Row("new.txt")["synced"]);
-            Assert.Equal("Folder Created", Row("deeper")["synced"]);
-            Assert.Equal("Deleted", Row("gone.txt")["synced"]);
-            Assert.Equal("Deleted", Row("emptydir")["synced"]);
+            Assert.Equal("Succeeded", FormHarness.Row("new.txt")["synced"]);
+            Assert.Equal("Folder Created", FormHarness.Row("deeper")["synced"]);
+            Assert.Equal("Deleted", FormHarness.Row("gone.txt")["synced"]);
+            Assert.Equal("Deleted", FormHarness.Row("emptydir")["synced"]);
             string log = Directory.GetFiles(logFolder).OrderBy(f => File.GetLastWriteTime(f)).Last();
             Assert.True(File.GetLastWriteTime(log) >= start);
             Assert.Contains(File.ReadAllLines(log), line => line.Contains("changed.txt") && line.Contains("Succeeded"));
@@ -150,7 +140,7 @@ namespace SmartFileNDbSync.Tests
             Assert.Equal("old", File.ReadAllText(remote + "/changed.txt"));
             Assert.Equal("gone", File.ReadAllText(remote + "/gone.txt"));
             Assert.True(Directory.Exists(remote + "/emptydir"));
-            Assert.Equal("Skip delete", Row("gone.txt")["synced"]);
+            Assert.Equal("Skip delete", FormHarness.Row("gone.txt")["synced"]);
         }
 
         [Fact]

@@ -66,20 +66,10 @@ namespace SmartFileNDbSync.Tests
             form = FormHarness.OpenMainWindow(tasks);
         }
 
-        private static DataRow Row(string name)
-        {
-            return GlobalFunctions.syncFileTable.Rows.Cast<DataRow>().Single(r => r["pureFileName"].ToString() == name);
-        }
-
-        private static bool Listed(string name)
-        {
-            return GlobalFunctions.syncFileTable.Rows.Cast<DataRow>().Any(r => r["pureFileName"].ToString() == name);
-        }
-
         private Color RowColor(string name)
         {
             DataGridView grid = FormHarness.Get<DataGridView>(form, "dataGridView1");
-            int index = GlobalFunctions.syncFileTable.Rows.IndexOf(Row(name));
+            int index = GlobalFunctions.syncFileTable.Rows.IndexOf(FormHarness.Row(name));
             object value = grid.Rows[index].Cells["No"].FormattedValue;
             return grid.Rows[index].DefaultCellStyle.BackColor;
         }
@@ -93,14 +83,14 @@ namespace SmartFileNDbSync.Tests
             FormHarness.Click(form, "toolStripBtnSync_Click");
             Application.DoEvents();
 
-            Assert.Equal('G', Row("newer_left.txt")["timeResult"]);
-            Assert.Equal('L', Row("newer_right.txt")["timeResult"]);
-            Assert.Equal('E', Row("same.txt")["timeResult"]);
-            Assert.False((bool)Row("only_left.txt")["found"]);
-            Assert.Equal('Y', Row("only_right.txt")["notExisted"]);
-            Assert.Equal('Y', Row("OnlyRightDir")["notExisted"]);
-            Assert.Equal('G', Row("n.txt")["timeResult"]);
-            Assert.False((bool)Row("x.txt")["found"]);
+            Assert.Equal('G', FormHarness.Row("newer_left.txt")["timeResult"]);
+            Assert.Equal('L', FormHarness.Row("newer_right.txt")["timeResult"]);
+            Assert.Equal('E', FormHarness.Row("same.txt")["timeResult"]);
+            Assert.False((bool)FormHarness.Row("only_left.txt")["found"]);
+            Assert.Equal('Y', FormHarness.Row("only_right.txt")["notExisted"]);
+            Assert.Equal('Y', FormHarness.Row("OnlyRightDir")["notExisted"]);
+            Assert.Equal('G', FormHarness.Row("n.txt")["timeResult"]);
+            Assert.False((bool)FormHarness.Row("x.txt")["found"]);
             Assert.Equal(ColorTranslator.FromHtml("#fc8d92"), RowColor("only_left.txt"));
             Assert.Equal(ColorTranslator.FromHtml("#fced8d"), RowColor("newer_left.txt"));
             Assert.Equal(ColorTranslator.FromHtml("#d8fdf8"), RowColor("newer_right.txt"));
@@ -118,21 +108,21 @@ namespace SmartFileNDbSync.Tests
 
             FormHarness.Click(form, "toolStripBtnSync_Click");
 
-            Assert.Equal('E', Row("same.txt")["timeResult"]);
-            Assert.Equal('E', Row("bigger.txt")["timeResult"]);
-            Assert.Equal('G', Row("bigger.txt")["sizeResult"]);
-            Assert.Equal('S', Row("bigger.txt")["direction"]);
-            Assert.False(Listed("skip.tmp"));
-            Assert.False(Listed("a.txt"));
-            Assert.True(Listed("e.txt"));
-            Assert.False(Listed("only_right.txt"));
-            Assert.False(Listed("OnlyRightDir"));
+            Assert.Equal('E', FormHarness.Row("same.txt")["timeResult"]);
+            Assert.Equal('E', FormHarness.Row("bigger.txt")["timeResult"]);
+            Assert.Equal('G', FormHarness.Row("bigger.txt")["sizeResult"]);
+            Assert.Equal('S', FormHarness.Row("bigger.txt")["direction"]);
+            Assert.False(FormHarness.Listed("skip.tmp"));
+            Assert.False(FormHarness.Listed("a.txt"));
+            Assert.True(FormHarness.Listed("e.txt"));
+            Assert.False(FormHarness.Listed("only_right.txt"));
+            Assert.False(FormHarness.Listed("OnlyRightDir"));
 
             FormHarness.Get<CheckBox>(form, "chkShowChanged").Checked = true;
             FormHarness.Click(form, "toolStripBtnSync_Click");
 
-            Assert.False(Listed("same.txt"));
-            Assert.True(Listed("newer_left.txt"));
+            Assert.False(FormHarness.Listed("same.txt"));
+            Assert.True(FormHarness.Listed("newer_left.txt"));
         }
 
         [Fact]
@@ -155,8 +145,8 @@ namespace SmartFileNDbSync.Tests
             Assert.False(File.Exists(right + "/only_right.txt"));
             Assert.False(Directory.Exists(right + "/OnlyRightDir"));
             Assert.False(File.Exists(right + "/skip.tmp"));
-            Assert.Equal("Succeeded", Row("only_left.txt")["synced"]);
-            Assert.Equal("Deleted", Row("only_right.txt")["synced"]);
+            Assert.Equal("Succeeded", FormHarness.Row("only_left.txt")["synced"]);
+            Assert.Equal("Deleted", FormHarness.Row("only_right.txt")["synced"]);
             Assert.False(FormHarness.Get<ToolStripButton>(form, "toolStripBtnStopSync").Visible);
             Assert.True(FormHarness.Get<ToolStripButton>(form, "toolStripBtnScan").Enabled);
             string log = Directory.GetFiles(logFolder).OrderBy(f => File.GetLastWriteTime(f)).Last();
