@@ -37,8 +37,7 @@ namespace RaldeNo.Example
             PrintTable("ExecSQL create", RalbeMex.ExecSQL(email, pwd,
                 "CREATE TABLE IF NOT EXISTS example_items (id INTEGER PRIMARY KEY, name TEXT, added TEXT)"));
             PrintTable("ExecSQL insert", RalbeMex.ExecSQL(email, pwd,
-                "INSERT INTO example_items (name, added) VALUES ('first item', '" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "'), "
-                + "('second item', '" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "')"));
+                "INSERT INTO example_items (name, added) VALUES ('first item', datetime('now')), ('second item', datetime('now'))"));
             PrintTable("ExecSQL select", RalbeMex.ExecSQL(email, pwd,
                 "SELECT id, name, added FROM example_items ORDER BY id DESC LIMIT 2"));
             PrintTable("ExecSQL with a wrong account", RalbeMex.ExecSQL(email, pwd + "-wrong", "SELECT id FROM example_items"));

@@ -30,8 +30,6 @@ import time
 PT_BATCH, PT_RPC, PT_REPLY, PT_ATTENTION, PT_LOGIN7, PT_PRELOGIN = 0x01, 0x03, 0x04, 0x06, 0x10, 0x12
 # DONE status bits
 DONE_FINAL, DONE_MORE, DONE_ERROR, DONE_ATTN = 0x00, 0x01, 0x02, 0x20
-MAX_MESSAGE = 16 * 1024 * 1024   # largest request accepted
-IDLE_TIMEOUT = 600               # seconds a connection may sit idle
 SERVER_VERSION = (15, 0, 2000)   # reported as SQL Server 2019 RTM
 TDS_VERSION = 0x74000004         # TDS 7.4
 COLLATION = bytes.fromhex('0904d00034')  # SQL_Latin1_General_CP1_CI_AS
@@ -208,7 +206,6 @@ class Connection(socketserver.BaseRequestHandler):
     spid_lock, next_spid = threading.Lock(), 51
 
     def setup(self):
-        self.request.settimeout(IDLE_TIMEOUT)
         self.packet_size = 4096
         self.logged_in = False
         with Connection.spid_lock:
@@ -231,14 +228,13 @@ class Connection(socketserver.BaseRequestHandler):
     def read_message(self):
         """Reads packets up to end-of-message; returns (type, payload)."""
         payload = b''
-        while len(payload) <= MAX_MESSAGE:
+        while True:
             kind, status, length = struct.unpack('>BBH', self.recv_exact(8)[:4])
             if length < 8:
                 raise ConnectionError('bad packet length')
             payload += self.recv_exact(length - 8)
             if status & 0x01:
                 return kind, payload
-        raise ConnectionError('request too large')
 
     def send(self, payload, kind=PT_REPLY):
         room = self.packet_size - 8
@@ -266,7 +262,7 @@ class Connection(socketserver.BaseRequestHandler):
                 else:
                     self.send(error(50000, 16, 'request type 0x%02X not supported by the SQL Server stand-in'
                                     % kind) + done(status=DONE_ERROR))
-        except (ConnectionError, socket.timeout, OSError) as e:
+        except (ConnectionError, OSError) as e:
             self.trace('connection ended: %s' % e)
 
     def prelogin_reply(self):

@@ -50,7 +50,6 @@ arrays are JSON texts (strings), since the client parses each of them again from
 
 import argparse
 import datetime
-import hmac
 import http.server
 import json
 import os
@@ -61,8 +60,6 @@ import threading
 import urllib.parse
 
 PREFIX = "/WcfWebService.svc/v2"
-MAX_BODY = 1024 * 1024
-MAX_STATEMENTS = 100
 CHUNK = 64 * 1024
 RELEASE_NAME = re.compile(r"^([0-9]{1,9})\.([A-Za-z0-9]{1,10})$")
 LICENCE_REFUSAL = "Fail:licence server stand-in: licence refused"
@@ -119,9 +116,7 @@ class Store:
         if self.account is None:
             return False
         good_email, good_pwd = self.account
-        email_ok = hmac.compare_digest(email.strip().lower().encode("utf-8"), good_email.lower().encode("utf-8"))
-        pwd_ok = hmac.compare_digest(pwd.encode("utf-8"), good_pwd.encode("utf-8"))
-        return email_ok and pwd_ok
+        return email.strip().lower() == good_email.lower() and pwd == good_pwd
 
     def exec_sql(self, sql):
         """Runs the statements in one transaction; returns (columns, rows) of the last statement
@@ -158,8 +153,6 @@ def split_statements(sql):
             if pending.strip(" \t\r\n;"):
                 statements.append(pending)
             pending = ""
-            if len(statements) > MAX_STATEMENTS:
-                raise sqlite3.ProgrammingError("more than %d statements" % MAX_STATEMENTS)
     rest = pending[:-1]
     if rest.strip():
         statements.append(rest)
@@ -266,24 +259,11 @@ class Handler(http.server.BaseHTTPRequestHandler):
     # ---- requests
 
     def read_body(self):
-        if "chunked" in self.headers.get("Transfer-Encoding", "").lower():
-            self.close_connection = True
-            self.send_error_text(411, "Length Required")
-            return None
-        try:
-            length = int(self.headers.get("Content-Length", "0"))
-        except ValueError:
-            length = -1
-        if length < 0 or length > MAX_BODY:
-            self.close_connection = True
-            self.send_error_text(413, "Request body too large or bad length")
-            return None
+        length = int(self.headers.get("Content-Length", "0"))
         return self.rfile.read(length) if length else b""
 
     def read_json(self):
         raw = self.read_body()
-        if raw is None:
-            return None
         try:
             value = json.loads(raw.decode("utf-8-sig")) if raw.strip() else None
         except (ValueError, UnicodeDecodeError):
@@ -301,8 +281,8 @@ class Handler(http.server.BaseHTTPRequestHandler):
 
     def dispatch(self, method):
         path = urllib.parse.urlsplit(self.path).path
-        if method == "GET" and self.read_body() is None:
-            return
+        if method == "GET":
+            self.read_body()
         if method == "GET" and path.startswith("/releases/"):
             self.serve_release(urllib.parse.unquote(path[len("/releases/"):]))
             return

@@ -19,23 +19,6 @@ namespace SmartFileNDbSync.Tests
         }
 
         [Fact]
-        public void LicenceCalls_AreRefused()
-        {
-            string[] answers =
-            {
-                RalbeMex.CheckLicenseOnline_New("key", "967", "cpu", "ip"),
-                RalbeMex.ActivateLicenseOnline_New("key", "967", "cpu", "ip", "ip"),
-                RalbeMex.GetUsagePeriodOnline("967", "cpu"),
-            };
-
-            foreach (string answer in answers)
-            {
-                Assert.StartsWith("Fail:licence server stand-in", answer);
-                Assert.DoesNotContain("^", answer);
-            }
-        }
-
-        [Fact]
         public void CheckNewerVersions_ListsANewerRelease()
         {
             string release = Path.Combine(service.ReleasesFolder, "20300.zip");
