@@ -165,7 +165,7 @@ namespace EasyFileSync
                                 // that are absent from the source, so expired backups are removed
                                 // from the target too.
                                 CleanDbBackupFiles(taskNo, backupFolder);
-                                SyncBackupDbFiles(taskNo, false);
+                                ret += SyncBackupDbFiles(taskNo, false);
 
                                 #endregion doDatabaseBackup(taskNo); 
 
@@ -295,7 +295,7 @@ namespace EasyFileSync
                     #endregion backup db
 
                     // Passes true so the sync opens its log file, unlike the scheduled path.
-                    SyncBackupDbFiles(SettingXml.SelectedDbTaskIndex, true);
+                    ret += SyncBackupDbFiles(SettingXml.SelectedDbTaskIndex, true);
 
                     #endregion doDatabaseBackup(taskNo);
 

@@ -36,6 +36,10 @@ namespace EasyFileSync
             string myLine = "";
             for (int i = 0; i < GlobalFunctions.syncFileTable.Rows.Count; i++)
             {
+                if (GlobalFunctions.syncBackgroundWorker.CancellationPending)
+                {
+                    break;
+                }
                 Application.DoEvents();
                 if ((char)GlobalFunctions.syncFileTable.Rows[i]["isDir"] == 'Y')
                 {
@@ -320,6 +324,10 @@ namespace EasyFileSync
             string err = "";
             for (int i = 0; i < GlobalFunctions.syncFileTable.Rows.Count; i++)
             {
+                if (GlobalFunctions.syncBackgroundWorker.CancellationPending)
+                {
+                    break;
+                }
                 Application.DoEvents();
                 if ((char)GlobalFunctions.syncFileTable.Rows[i]["isDir"] == 'Y')
                 {

@@ -401,7 +401,7 @@ namespace EasyFileSync
                 // Only the last path segment is kept, so C:\src\app\bin is stored as "bin". For a
                 // drive root such as C:\ the name is empty, IndexOf returns 0 and nothing is
                 // appended.
-                int lastSlash = folderBrowserDialog1.SelectedPath.LastIndexOf('\\');
+                int lastSlash = folderBrowserDialog1.SelectedPath.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
                 string theFolder = folderBrowserDialog1.SelectedPath.Substring(lastSlash + 1);
                 if (txtExcludedFolders.Text.IndexOf(theFolder) < 0)
                 {
@@ -424,6 +424,10 @@ namespace EasyFileSync
         /// </summary>
         private void cbBoxTasks_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (cbBoxTasks.SelectedIndex < 0)
+            {
+                return;
+            }
             taskIndex = cbBoxTasks.SelectedIndex;
             txtTaskName.Text = aSyncSettings.SyncTasks[taskIndex].TaskName;
             txtFromFolder.Text = aSyncSettings.SyncTasks[taskIndex].FromFolder;

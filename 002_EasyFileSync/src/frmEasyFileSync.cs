@@ -175,6 +175,7 @@ namespace EasyFileSync
             // decryption and the side swap act on whatever CopyTask returns for the selected
             // entry.
             GlobalFunctions.currentSyncTask = SettingXml.CopyTask(SettingXml.EasySyncSettings.SyncTasks[GlobalFunctions.syncTaskIndex]);
+            syncDirection = GlobalFunctions.currentSyncTask.Direction;
 
             // Both the user name and the password must be non-empty before either is decrypted; if
             // only one is set, both stay as stored.

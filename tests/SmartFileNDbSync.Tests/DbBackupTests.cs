@@ -65,6 +65,7 @@ namespace SmartFileNDbSync.Tests
             task.Hours = 1;
             task.Synced = -1;
             task.TotalHourly = 2;
+            Directory.CreateDirectory(task.SyncFolder);
             return task;
         }
 
@@ -123,15 +124,20 @@ namespace SmartFileNDbSync.Tests
         }
 
         [Fact]
-        public void BackupProject_ReportsAnUnknownDatabaseAndAWrongLogin()
+        public void BackupProject_ReportsAnUnknownDatabaseAWrongLoginAndAMissingSyncFolder()
         {
-            Run(Task("one", "sales,nosuch", SqlServerFixture.Password), Task("two", "stock", "wrong"));
+            BackupSqlDbTask unsynced = Task("three", "sales", SqlServerFixture.Password);
+            Directory.Delete(unsynced.SyncFolder);
+            Run(Task("one", "sales,nosuch", SqlServerFixture.Password), Task("two", "stock", "wrong"), unsynced);
 
             string messages = harness.AllMessages();
             Assert.Contains("nosuch\r\nConnected to database server failed: Database 'nosuch' does not exist", messages);
             Assert.Contains("stock\r\nConnected to database server failed: Login failed for user 'backup'.", messages);
+            Assert.Contains("Scan files failed: ", messages);
+            Assert.Contains("three-synced", messages);
             Assert.Single(Backups("one"));
             Assert.Empty(Backups("two"));
+            Assert.Single(Backups("three"));
         }
 
         [Fact]

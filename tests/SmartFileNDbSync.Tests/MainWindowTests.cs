@@ -129,7 +129,7 @@ namespace SmartFileNDbSync.Tests
         public void SyncNow_CopiesCreatesDeletesAndWritesTheLog()
         {
             string logFolder = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "/EasyFileSync/log";
-            int logs = Directory.Exists(logFolder) ? Directory.GetFiles(logFolder).Length : 0;
+            DateTime start = DateTime.Now;
             Open(Task(1));
             FormHarness.Click(form, "toolStripBtnSync_Click");
 
@@ -149,14 +149,17 @@ namespace SmartFileNDbSync.Tests
             Assert.Equal("Deleted", FormHarness.Row("only_right.txt")["synced"]);
             Assert.False(FormHarness.Get<ToolStripButton>(form, "toolStripBtnStopSync").Visible);
             Assert.True(FormHarness.Get<ToolStripButton>(form, "toolStripBtnScan").Enabled);
-            string log = Directory.GetFiles(logFolder).OrderBy(f => File.GetLastWriteTime(f)).Last();
-            Assert.Equal(logs + 1, Directory.GetFiles(logFolder).Length);
+            string log = Directory.GetFiles(logFolder).Single(f => File.GetLastWriteTime(f) >= start);
             Assert.Contains("only_left.txt", File.ReadAllText(log));
         }
 
         [Fact]
-        public void Stop_CancelsTheRunningWorker()
+        public void Stop_EndsTheSyncBeforeEveryFileIsCopied()
         {
+            for (int i = 0; i < 300; i++)
+            {
+                FormHarness.WriteFile(left + "/many/m" + i + ".txt", "m", t);
+            }
             Open(Task(0));
             FormHarness.Click(form, "toolStripBtnSync_Click");
             bool cancelled = false;
@@ -167,6 +170,23 @@ namespace SmartFileNDbSync.Tests
 
             Assert.True(FormHarness.WaitFor(() => !FormHarness.Get<bool>(form, "manualSyncing"), 20000));
             Assert.True(cancelled);
+            Assert.True(!Directory.Exists(right + "/many") || Directory.GetFiles(right + "/many").Length < 300);
+        }
+
+        [Fact]
+        public void ScanAndSync_FromTwoToOne_CopiesDirectoryTwoIntoDirectoryOne()
+        {
+            SyncTask task = Task(0);
+            task.Direction = 2;
+            string[] before = Directory.GetFiles(right, "*", SearchOption.AllDirectories).Select(File.ReadAllText).ToArray();
+            Open(task);
+
+            FormHarness.Click(form, "toolScanAndSync_Click");
+            Assert.True(FormHarness.WaitFor(() => !FormHarness.Get<bool>(form, "manualSyncing"), 20000));
+
+            Assert.Equal("R", File.ReadAllText(left + "/only_right.txt"));
+            Assert.Equal("right new", File.ReadAllText(left + "/newer_right.txt"));
+            Assert.Equal(before, Directory.GetFiles(right, "*", SearchOption.AllDirectories).Select(File.ReadAllText).ToArray());
         }
 
         [Fact]

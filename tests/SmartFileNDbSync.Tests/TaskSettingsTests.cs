@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using EasyFileSync;
 using IxneLorWcfService;
@@ -14,23 +15,42 @@ namespace SmartFileNDbSync.Tests
             FormHarness.Get<TextBox>(dialog, box).Text = text;
         }
 
+        /// <summary>
+        /// Makes these tasks the current project and opens the dialog on it, as Edit does.
+        /// </summary>
+        private static TaskSettings EditProject(string file, string name, params SyncTask[] tasks)
+        {
+            SettingXml.EasySyncSettings = new SyncSettings();
+            SettingXml.EasySyncSettings.ProjectFileName = file;
+            SettingXml.EasySyncSettings.ProjectName = name;
+            SettingXml.EasySyncSettings.ProjectComment = "test";
+            SettingXml.EasySyncSettings.SyncTasks = new List<SyncTask>(tasks);
+            TaskSettings dialog = new TaskSettings();
+            dialog.openType = 2;
+            dialog.Show();
+            Application.DoEvents();
+            return dialog;
+        }
+
+        private static SyncSettings ReadProject(string file)
+        {
+            SyncSettings read = new SyncSettings();
+            read.ProjectFileName = file;
+            read.SyncTasks = new List<SyncTask>();
+            SettingXml.ReadSettings(ref read);
+            File.Delete(file);
+            return read;
+        }
+
         [Fact]
         public void SaveTasks_RefusesAnEmptyName_AppliesAndReopensTheProject()
         {
             string file = Path.GetTempFileName();
             File.Delete(file);
-            SettingXml.EasySyncSettings = new SyncSettings();
-            SettingXml.EasySyncSettings.ProjectFileName = file;
-            SettingXml.EasySyncSettings.ProjectName = "";
-            SettingXml.EasySyncSettings.ProjectComment = "test";
-            SettingXml.EasySyncSettings.SyncTasks = new List<SyncTask>();
 
             using (FormHarness harness = new FormHarness())
-            using (TaskSettings dialog = new TaskSettings())
+            using (TaskSettings dialog = EditProject(file, ""))
             {
-                dialog.openType = 2;
-                dialog.Show();
-                Application.DoEvents();
                 FormHarness.Click(dialog, "NewTask_Click");
                 Type(dialog, "txtProjectName", "my project");
                 Type(dialog, "txtFromFolder", "/tmp/a");
@@ -54,11 +74,7 @@ namespace SmartFileNDbSync.Tests
                 FormHarness.Click(dialog, "ApplyAsCurrent_Click");
             }
 
-            SyncSettings read = new SyncSettings();
-            read.ProjectFileName = file;
-            read.SyncTasks = new List<SyncTask>();
-            SettingXml.ReadSettings(ref read);
-            File.Delete(file);
+            SyncSettings read = ReadProject(file);
 
             Assert.True(SettingXml.EasySyncSettingsChanged);
             Assert.Equal("my project", read.ProjectName);
@@ -70,6 +86,24 @@ namespace SmartFileNDbSync.Tests
             Assert.Equal(2, read.SyncTasks[1].Direction);
             Assert.Equal("ftpuser", GSEncryption.Decrypt(read.SyncTasks[1].ToFtpUserName));
             Assert.Equal("secret", GSEncryption.Decrypt(read.SyncTasks[1].ToFtpPs));
+        }
+
+        [Fact]
+        public void DeleteTask_KeepsTheOtherTaskAndTheDialogGoesOn()
+        {
+            string file = Path.GetTempFileName();
+
+            using (FormHarness harness = new FormHarness())
+            using (TaskSettings dialog = EditProject(file, "two tasks",
+                FormHarness.NewTask("one", "/tmp/a", "/tmp/b"), FormHarness.NewTask("two", "/tmp/c", "/tmp/d")))
+            {
+                FormHarness.Click(dialog, "DeleteTask_Click");
+
+                Assert.Equal(0, FormHarness.Get<ComboBox>(dialog, "cbBoxTasks").SelectedIndex);
+                Assert.Equal("two", FormHarness.Get<TextBox>(dialog, "txtTaskName").Text);
+            }
+
+            Assert.Equal("two", ReadProject(file).SyncTasks.Single().TaskName);
         }
     }
 }
