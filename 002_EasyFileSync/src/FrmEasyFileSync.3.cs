@@ -468,6 +468,7 @@ namespace EasyFileSync
             this.toolStripBtnSyncNow.Enabled = false;
             this.toolStripBtnScan.Enabled = false;
             GlobalFunctions.syncBackgroundWorker = this.backgroundWorker1;
+            dataGridView1.DataSource = null;
             this.backgroundWorker1.RunWorkerAsync("backup");
             timerDbBackup.Enabled = true;
         }
@@ -477,6 +478,7 @@ namespace EasyFileSync
             if (!backgroundWorker1.IsBusy && SettingXml.EasyDbSyncSettings != null)
             {
                 GlobalFunctions.syncBackgroundWorker = this.backgroundWorker1;
+                dataGridView1.DataSource = null;
                 this.backgroundWorker1.RunWorkerAsync("schedule");
             }
         }
