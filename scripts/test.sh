@@ -5,12 +5,12 @@ cd "$(dirname "$0")/.."
 bash scripts/setup.sh
 
 export MONO_IOMAP=all
-# The tests run a shadow copy of SmartFileNDbSync.exe, so Mono finds the mpr.dll stand-in here.
+# The tests load SmartFileNDbSync.exe from their own build folder, so Mono finds the mpr.dll stand-in here.
 export LD_LIBRARY_PATH="$PWD/stubs/mpr"
 runner="$HOME/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 out=$(mktemp)
 set +e
-xvfb-run -a mono "$runner" tests/SmartFileNDbSync.Tests/bin/Release/net48/SmartFileNDbSync.Tests.dll -parallel none 2>&1 | tee "$out"
+xvfb-run -a mono "$runner" tests/SmartFileNDbSync.Tests/bin/Release/net48/SmartFileNDbSync.Tests.dll -parallel none -noappdomain 2>&1 | tee "$out"
 rc=${PIPESTATUS[0]}
 set -e
 # The plain closing line: passed and failed counts from the runner's summary.
