@@ -564,16 +564,21 @@ namespace EasyFileSync
                             uncAccessRight = false;
                         }
                     }
-                    if (uncAccessRight)
+                    // The share connection is released only after the sync has returned or
+                    // thrown, because the sync reads through it.
+                    try
                     {
-                        SyncNowFromLocalToFtp(openLogFile);
+                        if (uncAccessRight)
+                        {
+                            SyncNowFromLocalToFtp(openLogFile);
+                        }
                     }
-                       
-                    // The share connection is released only after the sync has returned, because
-                    // the sync reads through it.
-                    if (unc2 != null)
+                    finally
                     {
-                        unc2.Dispose();
+                        if (unc2 != null)
+                        {
+                            unc2.Dispose();
+                        }
                     }
                 }
                 else
@@ -617,11 +622,22 @@ namespace EasyFileSync
                             }
                         }
 
-                        // The sync runs only if every share that was needed logged in. Here the
-                        // connections are released only on the success path, after the sync.
-                        if (uncAccessRight)
+                        // The sync runs only if every share that was needed logged in. The
+                        // connections are released after the sync, or when a login failed or the
+                        // sync threw.
+                        try
                         {
-                            SyncNowForLocalOrUnc(openLogFile);
+                            if (uncAccessRight)
+                            {
+                                SyncNowForLocalOrUnc(openLogFile);
+                            }
+                            else
+                            {
+                                MessageBox.Show("Password for directory is wrong: can't login.", "Failed to connect", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            }
+                        }
+                        finally
+                        {
                             if (unc1 != null)
                             {
                                 unc1.Dispose();
@@ -630,10 +646,6 @@ namespace EasyFileSync
                             {
                                 unc2.Dispose();
                             }
-                        }
-                        else
-                        {
-                            MessageBox.Show("Password for directory is wrong: can't login.", "Failed to connect", MessageBoxButtons.OK, MessageBoxIcon.Error);
                         }
                     }
                     else 

@@ -799,7 +799,7 @@ namespace EasyFileSync
                     break;
                 }
 
-                if (currentSyncTask.excludedFileExtensions.Length <= 0 || currentSyncTask.excludedFileExtensions.IndexOf(finfo.Extension.ToLower()) < 0)
+                if (currentSyncTask.excludedFileExtensions.Length <= 0 || Array.IndexOf(currentSyncTask.excludedFileExtensions.Split(new char[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries), finfo.Extension.ToLower()) < 0)
                 {
 
                     DataRow newcpuRow = syncFileTable.NewRow();
@@ -901,7 +901,7 @@ namespace EasyFileSync
                 {
                     if (desexisted[i] == true)
                     {
-                        if (currentSyncTask.excludedFileExtensions.Length <= 0 || currentSyncTask.excludedFileExtensions.IndexOf(arrDesFiles[i].Extension.ToLower()) < 0)
+                        if (currentSyncTask.excludedFileExtensions.Length <= 0 || Array.IndexOf(currentSyncTask.excludedFileExtensions.Split(new char[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries), arrDesFiles[i].Extension.ToLower()) < 0)
                         {
                             DataRow newdesRow = syncFileTable.NewRow();
 

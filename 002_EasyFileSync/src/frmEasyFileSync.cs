@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Data;
 using System.Linq;
@@ -253,13 +254,19 @@ namespace EasyFileSync
                         }
                     }
 
-                    if (allow)
+                    try
                     {
-                        ScanFilesIntoTableFromFtp(GlobalFunctions.currentSyncTask.FromFolder, GlobalFunctions.currentSyncTask.ToFolder, 0, GlobalFunctions.syncTaskIndex, GlobalFunctions.currentSyncTask.ToFtpUserName, GlobalFunctions.currentSyncTask.ToFtpPs);
+                        if (allow)
+                        {
+                            ScanFilesIntoTableFromFtp(GlobalFunctions.currentSyncTask.FromFolder, GlobalFunctions.currentSyncTask.ToFolder, 0, GlobalFunctions.syncTaskIndex, GlobalFunctions.currentSyncTask.ToFtpUserName, GlobalFunctions.currentSyncTask.ToFtpPs);
+                        }
                     }
-                    if (unc1 != null)
+                    finally
                     {
-                        unc1.Dispose();
+                        if (unc1 != null)
+                        {
+                            unc1.Dispose();
+                        }
                     }
 
                 }
@@ -287,10 +294,20 @@ namespace EasyFileSync
                         }
                     }
                     // The connections are disposed only after the scan, since the scan reads
-                    // through them.
-                    if (allow)
+                    // through them, and also when a login failed or the scan threw.
+                    try
                     {
-                        ScanFilesIntoTable(GlobalFunctions.currentSyncTask.FromFolder, GlobalFunctions.currentSyncTask.ToFolder, 0, GlobalFunctions.syncTaskIndex, bothDirection);
+                        if (allow)
+                        {
+                            ScanFilesIntoTable(GlobalFunctions.currentSyncTask.FromFolder, GlobalFunctions.currentSyncTask.ToFolder, 0, GlobalFunctions.syncTaskIndex, bothDirection);
+                        }
+                        else
+                        {
+                            MessageBox.Show("Password for directory 2 is wrong: can't login.", "Failed to connect", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        }
+                    }
+                    finally
+                    {
                         if (unc1 != null)
                         {
                             unc1.Dispose();
@@ -300,11 +317,6 @@ namespace EasyFileSync
                         {
                             unc2.Dispose();
                         }
-
-                    }
-                    else
-                    {
-                        MessageBox.Show("Password for directory 2 is wrong: can't login.", "Failed to connect", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     }
                 }
                 else
@@ -335,8 +347,9 @@ namespace EasyFileSync
 
 
         /// <summary>
-        /// Lists a source folder that has no counterpart at the destination. Every file is marked
-        /// not found and newer, so the grid shows it as new, and subfolders recurse with level + 1.
+        /// Lists a source folder that has no counterpart at the destination. Every file that is not
+        /// of an excluded extension is marked not found and newer, so the grid shows it as new, and
+        /// subfolders recurse with level + 1.
         /// </summary>
         private void ScanFilesIntoTable(string from, short level)
         {
@@ -352,6 +365,10 @@ namespace EasyFileSync
 
             foreach (FileInfo f in fi)
             {
+                if ((GlobalFunctions.currentSyncTask.excludedFileExtensions.Length > 0) && (Array.IndexOf(GlobalFunctions.currentSyncTask.excludedFileExtensions.Split(new char[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries), f.Extension.ToLower()) >= 0))
+                {
+                    continue;
+                }
                 // DoEvents keeps the form responsive during long scans, since the scan runs on the
                 // UI thread.
                 Application.DoEvents();
@@ -501,9 +518,9 @@ namespace EasyFileSync
 
             foreach (FileInfo f in fi1)
             {
-                // An extension is excluded when it appears anywhere in the excludedFileExtensions
-                // string, compared in lower case.
-                if ((GlobalFunctions.currentSyncTask.excludedFileExtensions.Length > 0) && (GlobalFunctions.currentSyncTask.excludedFileExtensions.IndexOf(f.Extension.ToLower()) >= 0))
+                // An extension is excluded when it is one of the comma-separated entries of
+                // excludedFileExtensions, compared in lower case.
+                if ((GlobalFunctions.currentSyncTask.excludedFileExtensions.Length > 0) && (Array.IndexOf(GlobalFunctions.currentSyncTask.excludedFileExtensions.Split(new char[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries), f.Extension.ToLower()) >= 0))
                 {
                     continue;
                 }
@@ -615,7 +632,7 @@ namespace EasyFileSync
                 {
                     if (IsLastSyncFile[k1])
                     {
-                        if ((GlobalFunctions.currentSyncTask.excludedFileExtensions.Length > 0) && (GlobalFunctions.currentSyncTask.excludedFileExtensions.IndexOf(fi2[k1].Extension.ToLower()) >= 0))
+                        if ((GlobalFunctions.currentSyncTask.excludedFileExtensions.Length > 0) && (Array.IndexOf(GlobalFunctions.currentSyncTask.excludedFileExtensions.Split(new char[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries), fi2[k1].Extension.ToLower()) >= 0))
                         {
                             continue;
                         }
@@ -778,17 +795,29 @@ namespace EasyFileSync
         {
             int flag = 1;
             string folder = desFolder;
+            short folderLevel = currentLevel;
+            // The path of each row of the block, row i first.
+            List<string> paths = new List<string>();
+            paths.Add(desFolder);
             while (i + flag < GlobalFunctions.syncFileTable.Rows.Count)
             {
                 if (((char)GlobalFunctions.syncFileTable.Rows[i + flag]["notExisted"] == 'Y') && ((char)GlobalFunctions.syncFileTable.Rows[i + flag]["isDir"] == 'N') && (((short)GlobalFunctions.syncFileTable.Rows[i + flag]["dirLevel"]) >currentLevel))
                 {
+                    paths.Add(folder + '\\' + GlobalFunctions.syncFileTable.Rows[i + flag]["pureFileName"].ToString());
                     flag = flag + 1;
                 }
                 else if (((char)GlobalFunctions.syncFileTable.Rows[i + flag]["notExisted"] == 'Y') && ((char)GlobalFunctions.syncFileTable.Rows[i + flag]["isDir"] == 'Y') && (((short)GlobalFunctions.syncFileTable.Rows[i + flag]["dirLevel"]) > currentLevel))
                 {
-                    // Each deeper folder row appends its name to the path, so the path ends at the
-                    // last nested folder met in the block.
+                    // A folder row follows the files of its parent or the contents of an earlier
+                    // sibling, so the path first goes back up to the parent's level and then
+                    // takes the folder's name.
+                    for (; folderLevel >= (short)GlobalFunctions.syncFileTable.Rows[i + flag]["dirLevel"]; folderLevel--)
+                    {
+                        folder = folder.Substring(0, folder.LastIndexOf('\\'));
+                    }
                     folder = folder + '\\' + GlobalFunctions.syncFileTable.Rows[i + flag]["pureFileName"].ToString();
+                    folderLevel = (short)GlobalFunctions.syncFileTable.Rows[i + flag]["dirLevel"];
+                    paths.Add(folder);
                     flag = flag + 1;
                 }
                 else
@@ -798,19 +827,17 @@ namespace EasyFileSync
             }
 
             // Rows are processed last to first, so files go before the folders that hold them.
-            // Directory.Delete without recursion needs an empty folder, and after each folder is
-            // deleted the path moves up one level.
+            // Directory.Delete without recursion needs an empty folder.
             for (int j = flag - 1; j >= 0; j--)
             {
                 if ((char)GlobalFunctions.syncFileTable.Rows[i + j]["isDir"] == 'N')
                 {
-                    System.IO.File.Delete(folder + '\\' + GlobalFunctions.syncFileTable.Rows[i + j]["pureFileName"].ToString());
+                    System.IO.File.Delete(paths[j]);
                 }
                 else
                 {
 
-                    System.IO.Directory.Delete(folder);
-                    folder = folder.Substring(0, folder.LastIndexOf('\\'));
+                    System.IO.Directory.Delete(paths[j]);
                 }
                 GlobalFunctions.syncFileTable.Rows[i + j]["Synced"] = "Deleted";
                 // Each handled row is marked "Deleted" and committed at once, so the table holds

@@ -104,6 +104,9 @@ namespace SmartFileNDbSync.Tests
             File.SetLastWriteTime(left + "/same.txt", t.AddMilliseconds(400));
             FormHarness.WriteFile(left + "/bigger.txt", "bigger on the left", t);
             FormHarness.WriteFile(right + "/bigger.txt", "small", t);
+            FormHarness.WriteFile(left + "/README", "no extension", t);
+            FormHarness.WriteFile(left + "/short.tm", "a shorter extension than .tmp", t);
+            FormHarness.WriteFile(left + "/newdir/skip.tmp", "tmp in a new folder", t);
             Open(Task(0));
 
             FormHarness.Click(form, "toolStripBtnSync_Click");
@@ -113,6 +116,8 @@ namespace SmartFileNDbSync.Tests
             Assert.Equal('G', FormHarness.Row("bigger.txt")["sizeResult"]);
             Assert.Equal('S', FormHarness.Row("bigger.txt")["direction"]);
             Assert.False(FormHarness.Listed("skip.tmp"));
+            Assert.True(FormHarness.Listed("README"));
+            Assert.True(FormHarness.Listed("short.tm"));
             Assert.False(FormHarness.Listed("a.txt"));
             Assert.True(FormHarness.Listed("e.txt"));
             Assert.False(FormHarness.Listed("only_right.txt"));
@@ -130,6 +135,10 @@ namespace SmartFileNDbSync.Tests
         {
             string logFolder = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "/EasyFileSync/log";
             DateTime start = DateTime.Now;
+            FormHarness.WriteFile(right + "/OnlyRightDir/SubA/Deeper/a.txt", "a", t);
+            FormHarness.WriteFile(right + "/OnlyRightDir/SubB/b.txt", "b", t);
+            FormHarness.WriteFile(left + "/Alpha/Beta/ab.txt", "ab", t);
+            FormHarness.WriteFile(left + "/Beta/Alpha/ba.txt", "ba", t);
             Open(Task(1));
             FormHarness.Click(form, "toolStripBtnSync_Click");
 
@@ -144,6 +153,8 @@ namespace SmartFileNDbSync.Tests
             Assert.Equal("nested new", File.ReadAllText(right + "/Nested/Deeper/n.txt"));
             Assert.False(File.Exists(right + "/only_right.txt"));
             Assert.False(Directory.Exists(right + "/OnlyRightDir"));
+            Assert.Equal("ab", File.ReadAllText(right + "/Alpha/Beta/ab.txt"));
+            Assert.Equal("ba", File.ReadAllText(right + "/Beta/Alpha/ba.txt"));
             Assert.False(File.Exists(right + "/skip.tmp"));
             Assert.Equal("Succeeded", FormHarness.Row("only_left.txt")["synced"]);
             Assert.Equal("Deleted", FormHarness.Row("only_right.txt")["synced"]);
