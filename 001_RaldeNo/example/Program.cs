@@ -40,8 +40,15 @@ namespace RaldeNo.Example
                 "INSERT INTO example_items (name, added) VALUES ('first item', datetime('now')), ('second item', datetime('now'))"));
             PrintTable("ExecSQL select", RalbeMex.ExecSQL(email, pwd,
                 "SELECT id, name, added FROM example_items ORDER BY id DESC LIMIT 2"));
-            PrintTable("ExecSQL with a wrong account", RalbeMex.ExecSQL(email, pwd + "-wrong", "SELECT id FROM example_items"));
-            Console.WriteLine("  (a refusal: ExecSQL gives an empty table when the service answers Fail, null when no answer comes)");
+            try
+            {
+                PrintTable("ExecSQL with a wrong account", RalbeMex.ExecSQL(email, pwd + "-wrong", "SELECT id FROM example_items"));
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine("ExecSQL with a wrong account: " + ex.Message);
+            }
+            Console.WriteLine("  (a refusal: ExecSQL throws the service's message when it answers Fail, gives null when no answer comes)");
 
             Console.WriteLine("CheckLicenseOnline: " + RalbeMex.CheckLicenseOnline("0", "967", "0", ip));
             Console.WriteLine("ActivateLicenseOnline_New: " + RalbeMex.ActivateLicenseOnline_New("0", "967", "0", "0", "0"));

@@ -24,7 +24,7 @@ namespace RaldeNo
 
             serializer.WriteObject(ms, obj);
 
-            string retVal = Encoding.Default.GetString(ms.ToArray());
+            string retVal = Encoding.UTF8.GetString(ms.ToArray());
 
             ms.Dispose();
 
@@ -54,7 +54,7 @@ namespace RaldeNo
         {
             T obj = Activator.CreateInstance<T>();
 
-            Dictionary<String, Object> result = JsonConvert.DeserializeObject<Dictionary<String, Object>>(json_data);
+            Dictionary<String, Object> result = JsonConvert.DeserializeObject<Dictionary<String, Object>>(json_data) ?? new Dictionary<String, Object>();
 
             Type objType = obj.GetType();
 
@@ -103,7 +103,7 @@ namespace RaldeNo
         {
             T obj = Activator.CreateInstance<T>();
 
-            Dictionary<String, Object> result = JsonConvert.DeserializeObject<Dictionary<String, Object>>(json_data);
+            Dictionary<String, Object> result = JsonConvert.DeserializeObject<Dictionary<String, Object>>(json_data) ?? new Dictionary<String, Object>();
 
             Type objType = obj.GetType();
 
@@ -242,7 +242,7 @@ namespace RaldeNo
     public class RalbeMex
     {
 
-        public static string web_service_uri = "http://www.service-host.example/WcfWebService.svc/v2";
+        public static string web_service_uri = "https://www.service-host.example/WcfWebService.svc/v2";
 
 
         private static string POSTdataToClient(string uri, String ContentType, String postData, out String msg)
@@ -379,8 +379,7 @@ namespace RaldeNo
 
             if (resultStr == "")
             {
-                var ex = new Exception(msg);
-                return null;
+                throw new Exception(msg);
             }
             var newUpdatesResponse = JsonHelper.Deserialize<NewUpdatesResponse>(resultStr);
             //latest version [approved in web_license function ] has only totalRec on response!
@@ -391,9 +390,9 @@ namespace RaldeNo
             if (total_rec == 0)
             {
                 var actionResult = JsonHelper.Deserialize<StatusMsg>(newUpdatesResponse.actionResult);
-                if (actionResult.status.Substring(0, 4) == "Fail")
+                if (actionResult.status.StartsWith("Fail"))
                 {
-                    var ex = new Exception(actionResult.msg);
+                    throw new Exception(actionResult.msg);
                 }
                 else //means latest version [approved in web_license function ]
                 {
@@ -633,7 +632,7 @@ namespace RaldeNo
             
                 if (jData.status != "Suc")
                 {
-                    var ex = new Exception(jData.msg);
+                    throw new Exception(jData.msg);
                 }
             
                 else

@@ -27,8 +27,8 @@ Calls:
         integer the client computes (major*10000 + minor*1000 + build*100 + revision), for example
         10100.zip or 20300.exe; other files are ignored. Every file with a VERSION above the asked
         one is listed, newest first; download_uri points back here, to /releases/FILE, which
-        serves the file's bytes. actionResult's status is "Success" (the client takes its first
-        four letters, so "Suc" alone would not do), or "Fail" for a version that is no number.
+        serves the file's bytes. actionResult's status is "Suc", or "Fail" for a version that is
+        no number.
     GET GetAds/{software}
         The ads file's text (lines starting with # left out) as {"status":"Suc","msg":TEXT};
         {"status":"Fail",...} when the file is missing.
@@ -332,11 +332,10 @@ class Handler(http.server.BaseHTTPRequestHandler):
                 "released_desc": "release %s (%d bytes)" % (name, stat.st_size),
                 "released_date": datetime.date.fromtimestamp(stat.st_mtime).isoformat(),
             })
-        # The client reads the first four letters of this status ("Fail" or not): "Suc" alone is too short.
         if updates:
-            status = {"status": "Success", "msg": "%d newer release(s) than %s" % (len(updates), asked)}
+            status = {"status": "Suc", "msg": "%d newer release(s) than %s" % (len(updates), asked)}
         else:
-            status = {"status": "Success", "msg": "version %s is the latest" % asked}
+            status = {"status": "Suc", "msg": "version %s is the latest" % asked}
         self.send_object({
             "newUpdates": json.dumps(updates),
             "totalRec": str(len(updates)),

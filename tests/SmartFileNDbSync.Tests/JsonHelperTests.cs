@@ -17,6 +17,8 @@ namespace SmartFileNDbSync.Tests
             var s = JsonHelper.Deserialize<Int32Holder>("{\"count\":\"\",\"name\":null}");
             Assert.Equal(0, s.Count);
             Assert.Equal("", s.Name);
+
+            Assert.Equal("", JsonHelper.Deserialize<StatusMsg>("").status);
         }
 
         [Fact]
@@ -26,6 +28,7 @@ namespace SmartFileNDbSync.Tests
 
             Assert.Equal(7, r.Count);
             Assert.Equal("", r.Name);
+            Assert.Equal("", JsonHelper.Deserialize_CaseSensitive<StatusMsg>("").status);
         }
 
         public class Int32Holder

@@ -74,13 +74,11 @@ namespace SmartFileNDbSync.Tests
         }
 
         [Fact]
-        public void ExecSQL_WithAWrongAccountGivesNoTable()
+        public void ExecSQL_WithAWrongAccountThrowsTheServiceMessage()
         {
-            var refused = RalbeMex.ExecSQL(WebServiceFixture.AccountEmail, "wrong", "SELECT 1 AS one");
+            var refused = Assert.Throws<Exception>(() => RalbeMex.ExecSQL(WebServiceFixture.AccountEmail, "wrong", "SELECT 1 AS one"));
 
-            Assert.NotNull(refused);
-            Assert.Empty(refused.Columns);
-            Assert.Empty(refused.Rows);
+            Assert.Equal("account refused: wrong email or password", refused.Message);
         }
 
         private static bool Has(string line, string id, string field, string value)
