@@ -131,12 +131,15 @@ namespace EasyFileSync
         public static string DownloadFile(string downloadUrl, string updatingDirectory)
         {
             string rt = "";
+            HttpWebResponse webResponse = null;
+            Stream webStream = null;
+            FileStream fs = null;
             try
             {
                 HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(downloadUrl);
                 webRequest.Method = "GET";
-                HttpWebResponse webResponse = (HttpWebResponse)webRequest.GetResponse();
-                Stream webStream = webResponse.GetResponseStream();
+                webResponse = (HttpWebResponse)webRequest.GetResponse();
+                webStream = webResponse.GetResponseStream();
                 if (downloadUrl.IndexOf(".") > 0)
                 {
                     if (updatingDirectory[updatingDirectory.Length - 1] != '\\')
@@ -155,7 +158,7 @@ namespace EasyFileSync
                         Directory.CreateDirectory(updatingDirectory);
                     }
 
-                    FileStream fs = new FileStream(updatingFileName, FileMode.Create, FileAccess.ReadWrite);
+                    fs = new FileStream(updatingFileName, FileMode.Create, FileAccess.ReadWrite);
                     int block = 200048;
                     byte[] bt = new byte[block];
                     int n = 0;
@@ -182,6 +185,21 @@ namespace EasyFileSync
             catch (Exception e)
             {
                 rt = "fail:Download updating file failed: " + e.Message;
+            }
+            finally
+            {
+                if (fs != null)
+                {
+                    fs.Close();
+                }
+                if (webStream != null)
+                {
+                    webStream.Close();
+                }
+                if (webResponse != null)
+                {
+                    webResponse.Close();
+                }
             }
 
             return rt;
