@@ -77,7 +77,11 @@ namespace SmartFileNDbSync.Tests
         [Fact]
         public void Scan_ListsTheSelectedTask_WithTheRowColours()
         {
-            Open(Task(1));
+            FormHarness.WriteFile(right + "/Archive/old.txt", "kept", t);
+            SyncTask task = Task(1);
+            task.ExcludedFolders = "excluded,Archive";
+            task.ExcludedFoldersNumber = 2;
+            Open(task);
             Assert.Equal(left, FormHarness.Get<TextBox>(form, "textBoxFrom").Text);
 
             FormHarness.Click(form, "toolStripBtnSync_Click");
@@ -89,6 +93,7 @@ namespace SmartFileNDbSync.Tests
             Assert.False((bool)FormHarness.Row("only_left.txt")["found"]);
             Assert.Equal('Y', FormHarness.Row("only_right.txt")["notExisted"]);
             Assert.Equal('Y', FormHarness.Row("OnlyRightDir")["notExisted"]);
+            Assert.False(FormHarness.Listed("Archive"));
             Assert.Equal('G', FormHarness.Row("n.txt")["timeResult"]);
             Assert.False((bool)FormHarness.Row("x.txt")["found"]);
             Assert.Equal(ColorTranslator.FromHtml("#fc8d92"), RowColor("only_left.txt"));
