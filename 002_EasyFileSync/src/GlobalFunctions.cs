@@ -84,7 +84,7 @@ namespace EasyFileSync
 		{
 			public string FileName;
 			public DateTime LastTimeModifed;
-            public int size;
+            public long size;
             public char isDir;
 		}
 
@@ -131,7 +131,7 @@ namespace EasyFileSync
 				// The first character decides the listing style: a digit means a DOS-style line
 				// that opens with the month number, anything else is parsed as a Unix-style line.
 				// An empty listing goes to the Unix decoder, which stops at the first empty line
-				// and returns an array of default entries.
+				// and returns an empty array.
 				if (lst != "" && lstFilesDirDetailed.Length > 0 && int.TryParse(lstFilesDirDetailed[0].Substring(0, 1), out temp))
 				{
 					filelist = DecodeWindowFormat(ref lstFilesDirDetailed);
@@ -198,8 +198,8 @@ namespace EasyFileSync
 
 			foreach (string dirDetailed in dirDetailedList)
 			{
-				// An empty or whitespace line ends decoding. Array slots after it keep the default
-				// struct, with a null FileName and isDir '\0'.
+				// An empty or whitespace line ends decoding, and the array is cut to the entries
+				// read.
 				if (dirDetailed.Trim().Length == 0)
 				{
 					break;
@@ -226,7 +226,7 @@ namespace EasyFileSync
                 else
                 {
                     retFtpDirectoryList.isDir = 'N';
-                    retFtpDirectoryList.size = int.Parse(size.Trim());
+                    retFtpDirectoryList.size = long.Parse(size.Trim());
                 }
 
                 // The date is read as "MM-dd-yy  hh:mmAM". For example "03-15-21  02:05PM" gives
@@ -240,11 +240,14 @@ namespace EasyFileSync
                 string apm = dateStruct.Substring(15, 2);
                 int ap = 0;
 
-                // 12 is added to PM hours except 12 PM. 12 AM stays hour 12 rather than 0, so
-                // midnight reads as noon.
+                // 12 is added to PM hours except 12 PM, and taken from 12 AM, which is midnight.
                 if (apm == "PM" && hour != "12")
                 {
                     ap = 12;
+                }
+                else if (apm == "AM" && hour == "12")
+                {
+                    ap = -12;
                 }
 
                 DateTime lastModified = new DateTime(2000+int.Parse(year), int.Parse(mon), int.Parse(day),
@@ -255,6 +258,7 @@ namespace EasyFileSync
 				fileList[i] = retFtpDirectoryList;
 				i++;
 			}
+			Array.Resize(ref fileList, i);
 			return fileList;
 		}
 
@@ -267,7 +271,7 @@ namespace EasyFileSync
 			FtpDirectoryList retFtpDirectoryList;
 
 			// Unix listings show a time instead of a year for recent entries, so those entries
-			// take the current year. An entry from late last year can then land in the future.
+			// take the current year, or last year when the current one puts them in the future.
 			string lastModifiedYear = System.DateTime.Today.Year.ToString();
 
 			foreach (string dirDetailed in dirDetailedList)
@@ -297,7 +301,7 @@ namespace EasyFileSync
 					else
 					{
                         retFtpDirectoryList.isDir = 'N';
-						retFtpDirectoryList.size = int.Parse(dirDetailed.Substring(30, 15).Trim());
+						retFtpDirectoryList.size = long.Parse(dirDetailed.Substring(30, 15).Trim());
 					}
 
 					//get last modified time
@@ -314,6 +318,10 @@ namespace EasyFileSync
 						string[] hourMinutes = hour.Split(':');
 						lastModified = new DateTime(int.Parse(lastModifiedYear),
 							ConvertMonth(Mon), int.Parse(day), int.Parse(hourMinutes[0]), int.Parse(hourMinutes[1]), 0);
+						if (lastModified > DateTime.Now.AddDays(1))
+						{
+							lastModified = lastModified.AddYears(-1);
+						}
 					}
 					else //year instead of time
 					{
@@ -327,19 +335,14 @@ namespace EasyFileSync
 					retFtpDirectoryList.LastTimeModifed = lastModified;
 
 					fileList[i] = retFtpDirectoryList;
+					i++;
 				}
 				catch (Exception)
 				{
-
-					retFtpDirectoryList.FileName = "";
-					retFtpDirectoryList.LastTimeModifed = DateTime.Today;
-					retFtpDirectoryList.size = 0;
-                    retFtpDirectoryList.isDir = 'N';
-
-					fileList[i] = retFtpDirectoryList;
+					// A line that is not an entry, such as a leading "total" line, is left out.
 				}
-				i++;
 			}
+			Array.Resize(ref fileList, i);
 			return fileList;
 		}
 

@@ -154,6 +154,10 @@ namespace SmartFileNDbSync.Tests
                 FormHarness.WriteFile(home + "/old file.txt", "12345", old);
                 FormHarness.WriteFile(home + "/today.txt", "1234567", today);
                 Directory.CreateDirectory(home + "/sub");
+                using (FileStream big = File.Create(home + "/big.bin"))
+                {
+                    big.SetLength(3L << 30);
+                }
             }
 
             GlobalFunctions.FtpDirectoryList[] unix = GlobalFunctions.ReadFileDirFromFtp(ftp.UnixUrl, FtpServerFixture.UserName, FtpServerFixture.Password);
@@ -161,7 +165,8 @@ namespace SmartFileNDbSync.Tests
 
             foreach (GlobalFunctions.FtpDirectoryList[] list in new[] { unix, dos })
             {
-                Assert.Equal(3, list.Length);
+                Assert.Equal(4, list.Length);
+                Assert.Equal(3L << 30, list.Single(e => e.FileName == "big.bin").size);
                 Assert.Equal('N', list.Single(e => e.FileName == "old file.txt").isDir);
                 Assert.Equal(5, list.Single(e => e.FileName == "old file.txt").size);
                 Assert.Equal('N', list.Single(e => e.FileName == "today.txt").isDir);
@@ -173,6 +178,7 @@ namespace SmartFileNDbSync.Tests
             // Older entries: the Unix layout gives the day only, the DOS layout the minute.
             Assert.Equal(old.Date, unix.Single(e => e.FileName == "old file.txt").LastTimeModifed);
             Assert.Equal(old, dos.Single(e => e.FileName == "old file.txt").LastTimeModifed);
+            Assert.Empty(GlobalFunctions.ReadFileDirFromFtp(ftp.UnixUrl + "sub/", FtpServerFixture.UserName, FtpServerFixture.Password));
         }
 
         [Fact]
