@@ -821,9 +821,9 @@ namespace EasyFileSync
                 DataRow row;
                 foreach (FileInfo file in subFiles)
                 {
-                    // Excluded extensions are compared in lower case, as Extension returns them
-                    // with the leading dot.
-                    if (GlobalFunctions.currentSyncTask.excludedFileExtensions.Length > 0 && GlobalFunctions.currentSyncTask.excludedFileExtensions.IndexOf(file.Extension.ToLower()) >= 0)
+                    // Excluded extensions are compared whole and in lower case with the listed ones,
+                    // as Extension returns them with the leading dot.
+                    if (GlobalFunctions.currentSyncTask.excludedFileExtensions.Length > 0 && Array.IndexOf(GlobalFunctions.currentSyncTask.excludedFileExtensions.Replace(" ", "").Split(','), file.Extension.ToLower()) >= 0)
                     {
                         continue;
                     }
@@ -849,29 +849,29 @@ namespace EasyFileSync
                             row["found"] = true;
                             keepAdd[i] = false;
 
-                            // Only the date part is compared, so edits on the same day count as
-                            // equal times. For example, 10:00 and 15:30 on one day give 'E', and
-                            // only a size difference can then mark the file as changed.
-                            localTicks = file.LastWriteTime.Date.Ticks;
-                            remoteTicks = lst[i].LastTimeModifed.Date.Ticks;
+                            // Times are compared to the minute, as the listing gives them. An
+                            // older Unix-style entry gives the day only (00:00), and is then
+                            // compared by date. For example, 10:00 and 15:30 on one day give 'L'.
+                            localTicks = (lst[i].LastTimeModifed.TimeOfDay.Ticks == 0 ? file.LastWriteTime.Date : file.LastWriteTime).Ticks / TimeSpan.TicksPerMinute;
+                            remoteTicks = lst[i].LastTimeModifed.Ticks / TimeSpan.TicksPerMinute;
 
                             if (localTicks > remoteTicks)
                             {
                                 row["timeResult"] = 'G';
-                                row["timeModified"] = string.Format("{0:yyyy-MM-dd HH:mm:ss} > {1:yyyy-MM-dd HH:mm:ss}", file.LastWriteTime.Date, lst[i].LastTimeModifed.Date);
+                                row["timeModified"] = string.Format("{0:yyyy-MM-dd HH:mm:ss} > {1:yyyy-MM-dd HH:mm:ss}", file.LastWriteTime, lst[i].LastTimeModifed);
                                 row["direction"] = 'L';
                             }
                             else if (localTicks < remoteTicks)
                             {
                                 row["timeResult"] = 'L';
-                                row["timeModified"] = string.Format("{0:yyyy-MM-dd HH:mm:ss} < {1:yyyy-MM-dd HH:mm:ss}", file.LastWriteTime.Date, lst[i].LastTimeModifed.Date);
+                                row["timeModified"] = string.Format("{0:yyyy-MM-dd HH:mm:ss} < {1:yyyy-MM-dd HH:mm:ss}", file.LastWriteTime, lst[i].LastTimeModifed);
                                 row["direction"] = 'R';
                             }
                             else
                             {
                                 row["direction"] = 'S';
                                 row["timeResult"] = 'E';
-                                row["timeModified"] = string.Format("{0:yyyy-MM-dd HH:mm:ss} same", file.LastWriteTime.Date);
+                                row["timeModified"] = string.Format("{0:yyyy-MM-dd HH:mm:ss} same", file.LastWriteTime);
                             }
 
                             // A size difference in either direction sets direction 'L', so the
@@ -904,6 +904,12 @@ namespace EasyFileSync
                         row["timeModified"] = string.Format("{0:yyyy-MM-dd HH:mm:ss}", file.LastWriteTime.Date);
                         row["timeResult"] = 'G';
                     }
+                    // A file with the same time but a different size is turned into 'G', because
+                    // the sync step copies on 'G' even when overrideIsNewerThanSource is 0.
+                    if ((char)row["timeResult"] == 'E' && (char)row["sizeResult"] != 'E')
+                    {
+                        row["timeResult"] = 'G';    // indicates the file size is different.
+                    }
                     // When only changed rows are shown, unchanged files are dropped from the table
                     // entirely, and the row numbers stay consecutive.
                     if (chkShowChanged.Checked == false)
@@ -914,13 +920,6 @@ namespace EasyFileSync
                     }
                     else if ((bool)row["found"] == false || (char)row["timeResult"] != 'E' || (char)row["sizeResult"] != 'E')
                     {
-                        // A file with the same date but a different size is turned into 'G',
-                        // because the sync step copies on 'G' even when overrideIsNewerThanSource
-                        // is 0.
-                        if ((char)row["timeResult"] == 'E')
-                        {
-                            row["timeResult"] = 'G';    // indicates the file size is different.
-                        }
                         GlobalFunctions.totalFileCount++;
                         row["No"] = GlobalFunctions.totalFileCount;
                         GlobalFunctions.syncFileTable.Rows.Add(row);
@@ -941,7 +940,7 @@ namespace EasyFileSync
             {
                 if (lst[i].isDir != 'Y' && keepAdd[i])
                 {
-                    if (GlobalFunctions.currentSyncTask.excludedFileExtensions.Length > 0 && GlobalFunctions.currentSyncTask.excludedFileExtensions.IndexOf(Path.GetExtension(lst[i].FileName).ToLower()) >= 0)
+                    if (GlobalFunctions.currentSyncTask.excludedFileExtensions.Length > 0 && Array.IndexOf(GlobalFunctions.currentSyncTask.excludedFileExtensions.Replace(" ", "").Split(','), Path.GetExtension(lst[i].FileName).ToLower()) >= 0)
                     {
                         continue;
                     }

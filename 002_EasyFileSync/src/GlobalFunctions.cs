@@ -385,7 +385,7 @@ namespace EasyFileSync
                         break;
                     }
 
-                    if (currentSyncTask.excludedFileExtensions.Length <= 0 || currentSyncTask.excludedFileExtensions.IndexOf(finfo.Extension.ToLower()) < 0)
+                    if (currentSyncTask.excludedFileExtensions.Length <= 0 || Array.IndexOf(currentSyncTask.excludedFileExtensions.Replace(" ", "").Split(','), finfo.Extension.ToLower()) < 0)
                     {
 
 
@@ -409,16 +409,16 @@ namespace EasyFileSync
                                 newcpuRow["found"] = true;
                                 desexisted[i] = false;
 
-                                // FTP listing times do not reliably carry seconds or a year, so
-                                // only the calendar dates are compared. Files changed on the same
-                                // day count as equal in time.
-                                fromTime = finfo.LastWriteTime.Date.Ticks;
-                                toTime = desFiles[i].LastTimeModifed.Date.Ticks;
+                                // FTP listing times carry no seconds, and older Unix-style entries
+                                // no time (00:00), so the times are compared to the minute, or by
+                                // calendar date when the listing gives no time.
+                                fromTime = (desFiles[i].LastTimeModifed.TimeOfDay.Ticks == 0 ? finfo.LastWriteTime.Date : finfo.LastWriteTime).Ticks / TimeSpan.TicksPerMinute;
+                                toTime = desFiles[i].LastTimeModifed.Ticks / TimeSpan.TicksPerMinute;
                                 if (fromTime > toTime)
                                 {
                                     newcpuRow["timeResult"] = 'G';
                                     newcpuRow["timeModified"] = string.Format("{0:yyyy-MM-dd HH:mm:ss} > {1:yyyy-MM-dd HH:mm:ss}",
-                                        finfo.LastWriteTime.Date, desFiles[i].LastTimeModifed.Date);
+                                        finfo.LastWriteTime, desFiles[i].LastTimeModifed);
 
                                     newcpuRow["direction"] = 'L';
                                 }
@@ -426,7 +426,7 @@ namespace EasyFileSync
                                 {
                                     newcpuRow["timeResult"] = 'L';
                                     newcpuRow["timeModified"] = string.Format("{0:yyyy-MM-dd HH:mm:ss} < {1:yyyy-MM-dd HH:mm:ss}",
-                                        finfo.LastWriteTime.Date, desFiles[i].LastTimeModifed.Date);
+                                        finfo.LastWriteTime, desFiles[i].LastTimeModifed);
 
                                     newcpuRow["direction"] = 'R';
                                 }
@@ -435,7 +435,7 @@ namespace EasyFileSync
                                     newcpuRow["direction"] = 'S';
                                     newcpuRow["timeResult"] = 'E';
                                     newcpuRow["timeModified"] = string.Format("{0:yyyy-MM-dd HH:mm:ss} same",
-                                        finfo.LastWriteTime.Date);
+                                        finfo.LastWriteTime);
                                 }
 
                                 // Any size difference sets the direction to local-to-remote, even
@@ -507,7 +507,7 @@ namespace EasyFileSync
                 // and marks them 'R'.
                 if (desFiles[i].isDir != 'Y' && desexisted[i] == true)
                 {
-                    if (currentSyncTask.excludedFileExtensions.Length <= 0 || currentSyncTask.excludedFileExtensions.IndexOf(Path.GetExtension(desFiles[i].FileName).ToLower()) < 0)
+                    if (currentSyncTask.excludedFileExtensions.Length <= 0 || Array.IndexOf(currentSyncTask.excludedFileExtensions.Replace(" ", "").Split(','), Path.GetExtension(desFiles[i].FileName).ToLower()) < 0)
                     {
 
                         DataRow newdesRow = syncFileTable.NewRow();

@@ -72,6 +72,10 @@ namespace SmartFileNDbSync.Tests
         [Fact]
         public void Scan_ComparesTheLocalFolderWithTheServer()
         {
+            FormHarness.WriteFile(local + "/README", "no extension", t);
+            FormHarness.WriteFile(local + "/notes.tm", "not .tmp", t);
+            FormHarness.WriteFile(local + "/edited.txt", "v2", DateTime.Today.AddMinutes(3));
+            FormHarness.WriteFile(remote + "/edited.txt", "v1", DateTime.Today.AddMinutes(1));
             Open(Task(FtpServerFixture.Password, 1));
             Assert.Equal(ftp.UnixUrl, FormHarness.Get<TextBox>(form, "textBoxTo").Text);
 
@@ -80,13 +84,16 @@ namespace SmartFileNDbSync.Tests
             Assert.DoesNotContain("failed", harness.AllMessages());
             Assert.False((bool)FormHarness.Row("new.txt")["found"]);
             Assert.Equal('G', FormHarness.Row("new.txt")["timeResult"]);
-            Assert.Equal('E', FormHarness.Row("changed.txt")["timeResult"]);
+            Assert.Equal('G', FormHarness.Row("changed.txt")["timeResult"]);
             Assert.Equal('G', FormHarness.Row("changed.txt")["sizeResult"]);
             Assert.Equal("25 > 3", FormHarness.Row("changed.txt")["size"]);
             Assert.Equal('E', FormHarness.Row("same.txt")["timeResult"]);
             Assert.Equal('E', FormHarness.Row("same.txt")["sizeResult"]);
             Assert.False(FormHarness.Listed("skip.tmp"));
             Assert.False(FormHarness.Listed("old.tmp"));
+            Assert.True(FormHarness.Listed("README"));
+            Assert.True(FormHarness.Listed("notes.tm"));
+            Assert.Equal('G', FormHarness.Row("edited.txt")["timeResult"]);
             Assert.True((bool)FormHarness.Row("nested")["found"]);
             Assert.Equal('G', FormHarness.Row("inner.txt")["timeResult"]);
             Assert.False((bool)FormHarness.Row("deeper")["found"]);
@@ -103,7 +110,7 @@ namespace SmartFileNDbSync.Tests
             string logFolder = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "/EasyFileSync/log";
             DateTime start = DateTime.Now.AddSeconds(-1);
             Open(Task(FtpServerFixture.Password, 1));
-            // Changed rows only: a file changed by size on the same day is then marked for copying.
+            // Changed rows only: a file changed by size on the same day is marked for copying too.
             FormHarness.Get<CheckBox>(form, "chkShowChanged").Checked = true;
             FormHarness.Click(form, "toolStripBtnSync_Click");
 
@@ -128,7 +135,7 @@ namespace SmartFileNDbSync.Tests
         }
 
         [Fact]
-        public void SyncRules_RemoteOnlyEntriesStayUnlessAsked_SameDaySizeChangesNeedChangedOnly()
+        public void SyncRules_RemoteOnlyEntriesStayUnlessAsked_SameDaySizeChangesAreCopied()
         {
             Open(Task(FtpServerFixture.Password, 0));
             FormHarness.Click(form, "toolStripBtnSync_Click");
@@ -137,7 +144,7 @@ namespace SmartFileNDbSync.Tests
             Assert.True(FormHarness.WaitFor(() => !FormHarness.Get<bool>(form, "manualSyncing"), 30000));
 
             Assert.Equal("new", File.ReadAllText(remote + "/new.txt"));
-            Assert.Equal("old", File.ReadAllText(remote + "/changed.txt"));
+            Assert.Equal("changed on the local side", File.ReadAllText(remote + "/changed.txt"));
             Assert.Equal("gone", File.ReadAllText(remote + "/gone.txt"));
             Assert.True(Directory.Exists(remote + "/emptydir"));
             Assert.Equal("Skip delete", FormHarness.Row("gone.txt")["synced"]);
