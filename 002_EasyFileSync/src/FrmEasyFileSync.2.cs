@@ -379,45 +379,42 @@ namespace EasyFileSync
                     }
                     else if (currentPath.Count > (Int16)GlobalFunctions.syncFileTable.Rows[i]["dirLevel"])
                     {   //new folder
-                        if (pureFileName != GlobalFunctions.syncFileTable.Rows[i]["pureFileName"].ToString())
+                        currentPath[(Int16)GlobalFunctions.syncFileTable.Rows[i]["dirLevel"]] = GlobalFunctions.syncFileTable.Rows[i]["pureFileName"].ToString();
+                        pureFileName = GlobalFunctions.syncFileTable.Rows[i]["pureFileName"].ToString();
+                        toFolder = GlobalFunctions.currentSyncTask.ToFolder;
+                        fromFolder = GlobalFunctions.currentSyncTask.FromFolder;
+                        for (int j = 0; j < currentPath.Count && j <= (Int16)GlobalFunctions.syncFileTable.Rows[i]["dirLevel"]; j++)
                         {
-                            currentPath[(Int16)GlobalFunctions.syncFileTable.Rows[i]["dirLevel"]] = GlobalFunctions.syncFileTable.Rows[i]["pureFileName"].ToString();
-                            pureFileName = GlobalFunctions.syncFileTable.Rows[i]["pureFileName"].ToString();
-                            toFolder = GlobalFunctions.currentSyncTask.ToFolder;
-                            fromFolder = GlobalFunctions.currentSyncTask.FromFolder;
-                            for (int j = 0; j < currentPath.Count && j <= (Int16)GlobalFunctions.syncFileTable.Rows[i]["dirLevel"]; j++)
+                            toFolder = toFolder + "/" + currentPath[j];
+                            fromFolder = fromFolder + "/" + currentPath[j];
+                        }
+                        if (!(bool)GlobalFunctions.syncFileTable.Rows[i]["found"])
+                        {
+                            err = FtpHandler.CreateDirectoryOnFtp(toFolder, GlobalFunctions.currentSyncTask.ToFtpUserName, GlobalFunctions.currentSyncTask.ToFtpPs);
+                            if (err != "")
                             {
-                                toFolder = toFolder + "/" + currentPath[j];
-                                fromFolder = fromFolder + "/" + currentPath[j];
+                                GlobalFunctions.syncFileTable.Rows[i]["Synced"] = "Folder Created failed: " + err;
+                                GlobalFunctions.syncFileTable.Rows[i].AcceptChanges();
+                                break;
                             }
-                            if (!(bool)GlobalFunctions.syncFileTable.Rows[i]["found"])
+                            else
                             {
-                                err = FtpHandler.CreateDirectoryOnFtp(toFolder, GlobalFunctions.currentSyncTask.ToFtpUserName, GlobalFunctions.currentSyncTask.ToFtpPs);
-                                if (err != "")
-                                {
-                                    GlobalFunctions.syncFileTable.Rows[i]["Synced"] = "Folder Created failed: " + err;
-                                    GlobalFunctions.syncFileTable.Rows[i].AcceptChanges();
-                                    break;
-                                }
-                                else
-                                {
-                                    GlobalFunctions.syncFileTable.Rows[i]["Synced"] = "Folder Created";
-                                    GlobalFunctions.syncFileTable.Rows[i].AcceptChanges();
-                                }
+                                GlobalFunctions.syncFileTable.Rows[i]["Synced"] = "Folder Created";
+                                GlobalFunctions.syncFileTable.Rows[i].AcceptChanges();
                             }
-                            if ((char)GlobalFunctions.syncFileTable.Rows[i]["notExisted"] == 'Y' && GlobalFunctions.currentSyncTask.deleteNotExistedInSource == 1)
+                        }
+                        if ((char)GlobalFunctions.syncFileTable.Rows[i]["notExisted"] == 'Y' && GlobalFunctions.currentSyncTask.deleteNotExistedInSource == 1)
+                        {
+                            //When Delete will remove also NotExisted
+                            try
                             {
-                                //When Delete will remove also NotExisted
-                                try
-                                {
-                                    Int16 currentLevel = (Int16)GlobalFunctions.syncFileTable.Rows[i]["dirLevel"];
-                                    i = i + DeleteFolderAndFilesOnFtp(i, currentLevel, toFolder);
-                                }
-                                catch (Exception ex)
-                                {
-                                    GlobalFunctions.syncFileTable.Rows[i]["Synced"] = "Not Deleted";
-                                    GlobalFunctions.syncFileTable.Rows[i].AcceptChanges();
-                                }
+                                Int16 currentLevel = (Int16)GlobalFunctions.syncFileTable.Rows[i]["dirLevel"];
+                                i = i + DeleteFolderAndFilesOnFtp(i, currentLevel, toFolder);
+                            }
+                            catch (Exception ex)
+                            {
+                                GlobalFunctions.syncFileTable.Rows[i]["Synced"] = "Not Deleted";
+                                GlobalFunctions.syncFileTable.Rows[i].AcceptChanges();
                             }
                         }
                     }

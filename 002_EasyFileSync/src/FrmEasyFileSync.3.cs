@@ -97,7 +97,7 @@ namespace EasyFileSync
                             }
                         }
                     }
-                    else if (dirNameList.Count > (short)GlobalFunctions.syncFileTable.Rows[i]["dirLevel"] && lastDirName != GlobalFunctions.syncFileTable.Rows[i]["pureFileName"].ToString())
+                    else if (dirNameList.Count > (short)GlobalFunctions.syncFileTable.Rows[i]["dirLevel"])
                     {
                         dirNameList[(short)GlobalFunctions.syncFileTable.Rows[i]["dirLevel"]] = GlobalFunctions.syncFileTable.Rows[i]["pureFileName"].ToString();
                         lastDirName = GlobalFunctions.syncFileTable.Rows[i]["pureFileName"].ToString();
@@ -978,10 +978,8 @@ namespace EasyFileSync
                 foreach (string dir in subDirectories)
                 {
                     goOnAddTable = false;
-                    // This takes the name after the parent path and its separator, e.g. "C:\a"
-                    // with "C:\a\b" gives "b". The parent path must therefore have no trailing
-                    // separator.
-                    string dirName = dir.Substring(from.Length + 1);  // to get the DirectoryName only. Don't include the full folder path.
+                    // This takes the name after the parent path, e.g. "C:\a\b" gives "b".
+                    string dirName = Path.GetFileName(dir);  // to get the DirectoryName only. Don't include the full folder path.
                     // Excluded folders are checked only at the top level, and by name. A folder
                     // with the same name deeper down is still scanned.
                     if (level == 0 && indexExcluded0 > 0 && GlobalFunctions.currentSyncTask.ExcludedFolders.IndexOf(dirName) >= 0)
@@ -1135,7 +1133,7 @@ namespace EasyFileSync
             {
                 // This keeps only the folder name, e.g. "C:\a\b" under "C:\a" becomes "b". The
                 // full path is rebuilt for the recursive call.
-                subDirectories[i] = subDirectories[i].Substring(from.Length + 1);   // to get the DirectoryName only. Don't include the full folder path.
+                subDirectories[i] = Path.GetFileName(subDirectories[i]);   // to get the DirectoryName only. Don't include the full folder path.
             }
 
             foreach (string dir in subDirectories)

@@ -553,8 +553,7 @@ namespace EasyFileSync
             foreach (string fullpath in dirList)
             {
                 isexisted = false;
-                // The +1 removes the path separator, so "from" must not end in a backslash.
-                string foldername = fullpath.Substring(from.Length + 1);
+                string foldername = Path.GetFileName(fullpath);
                 // Excluded folders are only checked at the top level, and here they are compared
                 // with case preserved.
                 if (level == 0 && n > 0)

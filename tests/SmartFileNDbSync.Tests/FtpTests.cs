@@ -151,6 +151,28 @@ namespace SmartFileNDbSync.Tests
         }
 
         [Fact]
+        public void SyncNow_FoldersOfASourceEndingInASeparatorKeepTheirPaths()
+        {
+            // Each top-level folder has a subfolder named like the other one.
+            string source = FormHarness.NewFolder();
+            FormHarness.WriteFile(source + "/a/b/f1.txt", "1", t);
+            FormHarness.WriteFile(source + "/b/a/f2.txt", "2", t);
+            Directory.CreateDirectory(remote + "/tree");
+            SyncTask task = Task(FtpServerFixture.Password, 0);
+            task.FromFolder = source + "/";
+            task.ToFolder = ftp.UnixUrl + "tree/";
+            Open(task);
+            FormHarness.Click(form, "toolStripBtnSync_Click");
+
+            FormHarness.Click(form, "toolStripBtnSyncNow_Click");
+            Assert.True(FormHarness.WaitFor(() => !FormHarness.Get<bool>(form, "manualSyncing"), 30000));
+            Directory.Delete(source, true);
+
+            Assert.Equal("1", File.ReadAllText(remote + "/tree/a/b/f1.txt"));
+            Assert.Equal("2", File.ReadAllText(remote + "/tree/b/a/f2.txt"));
+        }
+
+        [Fact]
         public void ReadFileDirFromFtp_DecodesBothListingLayouts()
         {
             DateTime old = new DateTime(DateTime.Today.Year - 2, 3, 15, 14, 5, 0);
