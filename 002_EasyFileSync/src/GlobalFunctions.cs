@@ -690,8 +690,7 @@ namespace EasyFileSync
 
         /// <summary>
         /// Lists a local tree with no comparison. It leaves notExisted and direction as DBNull, and
-        /// it recurses with the full path as the folder name, so "from + foldername" repeats the
-        /// base path.
+        /// folder rows keep the full path that Directory.GetDirectories gives.
         /// </summary>
         public static void ScanFilesIntoTableFromFtp(string from, short level, string userName, string ps)
         {
@@ -754,7 +753,7 @@ namespace EasyFileSync
 
                 syncFileTable.Rows.Add(newcpuRow);
 
-                ScanFilesIntoTable(from + foldername, (short)(level + 1));
+                ScanFilesIntoTable(foldername, (short)(level + 1));
 
             }
 

@@ -173,6 +173,17 @@ namespace SmartFileNDbSync.Tests
         }
 
         [Fact]
+        public void ListingScan_ListsSubfolders()
+        {
+            GlobalFunctions.CreateSyncFileTable();
+
+            GlobalFunctions.ScanFilesIntoTableFromFtp(local, 0, FtpServerFixture.UserName, FtpServerFixture.Password);
+
+            Assert.True(FormHarness.Listed("inner.txt"));
+            Assert.True(FormHarness.Listed("d.txt"));
+        }
+
+        [Fact]
         public void ReadFileDirFromFtp_DecodesBothListingLayouts()
         {
             DateTime old = new DateTime(DateTime.Today.Year - 2, 3, 15, 14, 5, 0);
