@@ -28,232 +28,238 @@ namespace EasyFileSync
             // name, and FileMode.Create then overwrites the first log.
             string logFileName = GlobalFunctions.GetEnvironmentFolder(Environment.SpecialFolder.Personal.ToString()) + string.Format("\\EasyFileSync\\log\\log{0}-{1:yyMMddHHmmss}.html", GlobalFunctions.syncTaskIndex, System.DateTime.Now);
             FileStream f = new FileStream(logFileName, FileMode.Create, FileAccess.Write);
-
-            StringBuilder s = new StringBuilder();
-
-            // The header is written before any row, and logTableEnd is written after the last one,
-            // so the HTML stays well formed as long as the loop finishes.
-            Byte[] TINFO = System.Text.Encoding.UTF8.GetBytes(logHeader());            
-            f.Write(TINFO, 0, TINFO.Length);
-            
-            string from = GlobalFunctions.currentSyncTask.FromFolder;
-            string to = GlobalFunctions.currentSyncTask.ToFolder;
-            string lastDirName = "";
-            List<string> dirNameList = new List<string>();
-            short dirLevel0 = 0;
-            string innerTemplate = "<td> <span style='padding-left:@widthpx;'> @fileName </span> </td>";
-            string innerTemplateReplaced = "";
-
-
-            // Rows are handled in table order, and the order is what matters. Each file row uses
-            // the "from" and "to" paths left by the last directory row before it. The scan must
-            // therefore add a folder's row before that folder's own files and subfolders.
-            for (int i = 0; i < GlobalFunctions.syncFileTable.Rows.Count; i++)
+            try
             {
-                // DoEvents keeps the form painting during a long run. It also lets UI events,
-                // including a second click, run inside this loop.
-                System.Windows.Forms.Application.DoEvents();
-                if ((Char)GlobalFunctions.syncFileTable.Rows[i]["isDir"] == 'Y')
-                {
-                    // When the list length equals this row's level, the directory is one level
-                    // below the current path. Its name is appended, and both full paths are
-                    // rebuilt from the task roots.
-                    if (dirNameList.Count == (short)GlobalFunctions.syncFileTable.Rows[i]["dirLevel"])
-                    {
-                        lastDirName = GlobalFunctions.syncFileTable.Rows[i]["pureFileName"].ToString();
-                        dirNameList.Add(GlobalFunctions.syncFileTable.Rows[i]["pureFileName"].ToString());
-                        to = GlobalFunctions.currentSyncTask.ToFolder;
-                        from = GlobalFunctions.currentSyncTask.FromFolder;
-                        for (int j = 0; j < dirNameList.Count; j++)
-                        {
-                            // For example, the roots "D:\src" and "E:\dst" with the list {"a","b"}
-                            // give "D:\src\a\b" and "E:\dst\a\b".
-                            to = to + "\\" + dirNameList[j];
-                            from = from + "\\" + dirNameList[j];
-                        }
-                        // found is false only when the folder is missing at the target, so it is
-                        // created there before its files are copied into it.
-                        if (!(bool)GlobalFunctions.syncFileTable.Rows[i]["found"])
-                        {
-                            Directory.CreateDirectory(to);
-                            GlobalFunctions.syncFileTable.Rows[i]["Synced"] = "Folder Created";
-                            GlobalFunctions.syncFileTable.Rows[i].AcceptChanges();
-                        }
-                        // A folder is removed only when it is marked missing at the source and the
-                        // task allows deletes. Directory.Delete without recursion throws on a
-                        // folder that is not empty, and that case is recorded as "Not Deleted".
-                        if ((Char)GlobalFunctions.syncFileTable.Rows[i]["notExisted"] == 'Y' && GlobalFunctions.currentSyncTask.deleteNotExistedInSource == 1)
-                        {
-                            try
-                            {
-                                Directory.Delete(to);
-                                GlobalFunctions.syncFileTable.Rows[i]["Synced"] = "Folder Deleted";
-                                GlobalFunctions.syncFileTable.Rows[i].AcceptChanges();
-                            }
-                            catch (Exception e)
-                            {
-                                GlobalFunctions.syncFileTable.Rows[i]["Synced"] = "Not Deleted";
-                                GlobalFunctions.syncFileTable.Rows[i].AcceptChanges();
-                            }
-                        }
-                    }
-                    else if (dirNameList.Count > (short)GlobalFunctions.syncFileTable.Rows[i]["dirLevel"])
-                    {
-                        dirNameList[(short)GlobalFunctions.syncFileTable.Rows[i]["dirLevel"]] = GlobalFunctions.syncFileTable.Rows[i]["pureFileName"].ToString();
-                        lastDirName = GlobalFunctions.syncFileTable.Rows[i]["pureFileName"].ToString();
-                        to = GlobalFunctions.currentSyncTask.ToFolder;
-                        from = GlobalFunctions.currentSyncTask.FromFolder;
-                        for (int j = 0; j < dirNameList.Count && j <= (short)GlobalFunctions.syncFileTable.Rows[i]["dirLevel"] ; j++)
-                        {
-                            to = to + "\\" + dirNameList[j];
-                            from = from + "\\" + dirNameList[j];
-                        }
-                        if (!(bool)GlobalFunctions.syncFileTable.Rows[i]["found"])
-                        {
-                            Directory.CreateDirectory(to);
-                            GlobalFunctions.syncFileTable.Rows[i]["Synced"] = "Folder Created";
-                            GlobalFunctions.syncFileTable.Rows[i].AcceptChanges();
-                        }
-                        if ((Char)GlobalFunctions.syncFileTable.Rows[i]["notExisted"] == 'Y' && GlobalFunctions.currentSyncTask.deleteNotExistedInSource == 1)
-                        {
-                            try
-                            {
-                                Directory.Delete(to);
-                                GlobalFunctions.syncFileTable.Rows[i]["Synced"] = "Folder Deleted";
-                                GlobalFunctions.syncFileTable.Rows[i].AcceptChanges();
-                            }
-                            catch (Exception e)
-                            {
-                                GlobalFunctions.syncFileTable.Rows[i]["Synced"] = "Not Deleted";
-                                GlobalFunctions.syncFileTable.Rows[i].AcceptChanges();
-                            }
-                        }
-                    }
-                }
-                else
-                {
-                    // A file missing at the source is only removed when deleteNotExistedInSource
-                    // is 1. Otherwise it is marked "Skip delete", so the log still shows it.
-                    if ((Char)GlobalFunctions.syncFileTable.Rows[i]["notExisted"] == 'Y')
-                    {
-                        if (GlobalFunctions.currentSyncTask.deleteNotExistedInSource == 1)
-                        {
-                            try
-                            {
-                                File.Delete(to + "\\" + GlobalFunctions.syncFileTable.Rows[i]["pureFileName"].ToString());
-                                GlobalFunctions.syncFileTable.Rows[i]["Synced"] = "Deleted";
-                                GlobalFunctions.syncFileTable.Rows[i].AcceptChanges();
-                            }
-                            catch (Exception e)
-                            {
-                                GlobalFunctions.syncFileTable.Rows[i]["Synced"] = "deleted failed";
-                                GlobalFunctions.syncFileTable.Rows[i].AcceptChanges();
-                            }
-                        }
-                        else
-                        {
-                            GlobalFunctions.syncFileTable.Rows[i]["Synced"] = "Skip delete";
-                            GlobalFunctions.syncFileTable.Rows[i].AcceptChanges();
-                        }
-                    }
-                    else if ((Char)GlobalFunctions.syncFileTable.Rows[i]["timeResult"] != 'E')
-                    {
-                        // With overrideIsNewerThanSource at 0, only 'G' rows (the source is newer)
-                        // are copied. With any other value, every row with a comparison result is
-                        // copied, 'L' included, so a newer target file is overwritten.
-                        if (GlobalFunctions.currentSyncTask.overrideIsNewerThanSource == 0)
-                        {
-                            if ((Char)GlobalFunctions.syncFileTable.Rows[i]["timeResult"] == 'G')
-                            {
-                                // The delete comes first because File.Copy without the overwrite
-                                // flag throws when the target exists. File.Delete does not throw
-                                // when the file is already absent, which covers new files.
-                                File.Delete(to + "\\" + GlobalFunctions.syncFileTable.Rows[i]["pureFileName"].ToString());
-                                File.Copy(from + "\\" + GlobalFunctions.syncFileTable.Rows[i]["pureFileName"].ToString(), to + "\\" + GlobalFunctions.syncFileTable.Rows[i]["pureFileName"].ToString());
 
-                                GlobalFunctions.syncFileTable.Rows[i]["Synced"] = "Succeeded";
+                StringBuilder s = new StringBuilder();
+
+                // The header is written before any row, and logTableEnd is written after the last one,
+                // so the HTML stays well formed as long as the loop finishes.
+                Byte[] TINFO = System.Text.Encoding.UTF8.GetBytes(logHeader());            
+                f.Write(TINFO, 0, TINFO.Length);
+            
+                string from = GlobalFunctions.currentSyncTask.FromFolder;
+                string to = GlobalFunctions.currentSyncTask.ToFolder;
+                string lastDirName = "";
+                List<string> dirNameList = new List<string>();
+                short dirLevel0 = 0;
+                string innerTemplate = "<td> <span style='padding-left:@widthpx;'> @fileName </span> </td>";
+                string innerTemplateReplaced = "";
+
+
+                // Rows are handled in table order, and the order is what matters. Each file row uses
+                // the "from" and "to" paths left by the last directory row before it. The scan must
+                // therefore add a folder's row before that folder's own files and subfolders.
+                for (int i = 0; i < GlobalFunctions.syncFileTable.Rows.Count; i++)
+                {
+                    // DoEvents keeps the form painting during a long run. It also lets UI events,
+                    // including a second click, run inside this loop.
+                    System.Windows.Forms.Application.DoEvents();
+                    if ((Char)GlobalFunctions.syncFileTable.Rows[i]["isDir"] == 'Y')
+                    {
+                        // When the list length equals this row's level, the directory is one level
+                        // below the current path. Its name is appended, and both full paths are
+                        // rebuilt from the task roots.
+                        if (dirNameList.Count == (short)GlobalFunctions.syncFileTable.Rows[i]["dirLevel"])
+                        {
+                            lastDirName = GlobalFunctions.syncFileTable.Rows[i]["pureFileName"].ToString();
+                            dirNameList.Add(GlobalFunctions.syncFileTable.Rows[i]["pureFileName"].ToString());
+                            to = GlobalFunctions.currentSyncTask.ToFolder;
+                            from = GlobalFunctions.currentSyncTask.FromFolder;
+                            for (int j = 0; j < dirNameList.Count; j++)
+                            {
+                                // For example, the roots "D:\src" and "E:\dst" with the list {"a","b"}
+                                // give "D:\src\a\b" and "E:\dst\a\b".
+                                to = to + "\\" + dirNameList[j];
+                                from = from + "\\" + dirNameList[j];
+                            }
+                            // found is false only when the folder is missing at the target, so it is
+                            // created there before its files are copied into it.
+                            if (!(bool)GlobalFunctions.syncFileTable.Rows[i]["found"])
+                            {
+                                Directory.CreateDirectory(to);
+                                GlobalFunctions.syncFileTable.Rows[i]["Synced"] = "Folder Created";
                                 GlobalFunctions.syncFileTable.Rows[i].AcceptChanges();
                             }
-                        }
-                        else
-                        {
-                            if ((Char)GlobalFunctions.syncFileTable.Rows[i]["timeResult"] != ' ')
+                            // A folder is removed only when it is marked missing at the source and the
+                            // task allows deletes. Directory.Delete without recursion throws on a
+                            // folder that is not empty, and that case is recorded as "Not Deleted".
+                            if ((Char)GlobalFunctions.syncFileTable.Rows[i]["notExisted"] == 'Y' && GlobalFunctions.currentSyncTask.deleteNotExistedInSource == 1)
                             {
-                                File.Delete(to + "\\" + GlobalFunctions.syncFileTable.Rows[i]["pureFileName"].ToString());
-                                File.Copy(from + "\\" + GlobalFunctions.syncFileTable.Rows[i]["pureFileName"].ToString(), to + "\\" + GlobalFunctions.syncFileTable.Rows[i]["pureFileName"].ToString());
-
-                                GlobalFunctions.syncFileTable.Rows[i]["Synced"] = "Succeeded";
+                                try
+                                {
+                                    Directory.Delete(to);
+                                    GlobalFunctions.syncFileTable.Rows[i]["Synced"] = "Folder Deleted";
+                                    GlobalFunctions.syncFileTable.Rows[i].AcceptChanges();
+                                }
+                                catch (Exception e)
+                                {
+                                    GlobalFunctions.syncFileTable.Rows[i]["Synced"] = "Not Deleted";
+                                    GlobalFunctions.syncFileTable.Rows[i].AcceptChanges();
+                                }
+                            }
+                        }
+                        else if (dirNameList.Count > (short)GlobalFunctions.syncFileTable.Rows[i]["dirLevel"] && dirNameList[(short)GlobalFunctions.syncFileTable.Rows[i]["dirLevel"]] != GlobalFunctions.syncFileTable.Rows[i]["pureFileName"].ToString())
+                        {
+                            dirNameList[(short)GlobalFunctions.syncFileTable.Rows[i]["dirLevel"]] = GlobalFunctions.syncFileTable.Rows[i]["pureFileName"].ToString();
+                            lastDirName = GlobalFunctions.syncFileTable.Rows[i]["pureFileName"].ToString();
+                            to = GlobalFunctions.currentSyncTask.ToFolder;
+                            from = GlobalFunctions.currentSyncTask.FromFolder;
+                            for (int j = 0; j < dirNameList.Count && j <= (short)GlobalFunctions.syncFileTable.Rows[i]["dirLevel"] ; j++)
+                            {
+                                to = to + "\\" + dirNameList[j];
+                                from = from + "\\" + dirNameList[j];
+                            }
+                            if (!(bool)GlobalFunctions.syncFileTable.Rows[i]["found"])
+                            {
+                                Directory.CreateDirectory(to);
+                                GlobalFunctions.syncFileTable.Rows[i]["Synced"] = "Folder Created";
                                 GlobalFunctions.syncFileTable.Rows[i].AcceptChanges();
+                            }
+                            if ((Char)GlobalFunctions.syncFileTable.Rows[i]["notExisted"] == 'Y' && GlobalFunctions.currentSyncTask.deleteNotExistedInSource == 1)
+                            {
+                                try
+                                {
+                                    Directory.Delete(to);
+                                    GlobalFunctions.syncFileTable.Rows[i]["Synced"] = "Folder Deleted";
+                                    GlobalFunctions.syncFileTable.Rows[i].AcceptChanges();
+                                }
+                                catch (Exception e)
+                                {
+                                    GlobalFunctions.syncFileTable.Rows[i]["Synced"] = "Not Deleted";
+                                    GlobalFunctions.syncFileTable.Rows[i].AcceptChanges();
+                                }
                             }
                         }
                     }
-                }
+                    else
+                    {
+                        // A file missing at the source is only removed when deleteNotExistedInSource
+                        // is 1. Otherwise it is marked "Skip delete", so the log still shows it.
+                        if ((Char)GlobalFunctions.syncFileTable.Rows[i]["notExisted"] == 'Y')
+                        {
+                            if (GlobalFunctions.currentSyncTask.deleteNotExistedInSource == 1)
+                            {
+                                try
+                                {
+                                    File.Delete(to + "\\" + GlobalFunctions.syncFileTable.Rows[i]["pureFileName"].ToString());
+                                    GlobalFunctions.syncFileTable.Rows[i]["Synced"] = "Deleted";
+                                    GlobalFunctions.syncFileTable.Rows[i].AcceptChanges();
+                                }
+                                catch (Exception e)
+                                {
+                                    GlobalFunctions.syncFileTable.Rows[i]["Synced"] = "deleted failed";
+                                    GlobalFunctions.syncFileTable.Rows[i].AcceptChanges();
+                                }
+                            }
+                            else
+                            {
+                                GlobalFunctions.syncFileTable.Rows[i]["Synced"] = "Skip delete";
+                                GlobalFunctions.syncFileTable.Rows[i].AcceptChanges();
+                            }
+                        }
+                        else if ((Char)GlobalFunctions.syncFileTable.Rows[i]["timeResult"] != 'E')
+                        {
+                            // With overrideIsNewerThanSource at 0, only 'G' rows (the source is newer)
+                            // are copied. With any other value, every row with a comparison result is
+                            // copied, 'L' included, so a newer target file is overwritten.
+                            if (GlobalFunctions.currentSyncTask.overrideIsNewerThanSource == 0)
+                            {
+                                if ((Char)GlobalFunctions.syncFileTable.Rows[i]["timeResult"] == 'G')
+                                {
+                                    // The delete comes first because File.Copy without the overwrite
+                                    // flag throws when the target exists. File.Delete does not throw
+                                    // when the file is already absent, which covers new files.
+                                    File.Delete(to + "\\" + GlobalFunctions.syncFileTable.Rows[i]["pureFileName"].ToString());
+                                    File.Copy(from + "\\" + GlobalFunctions.syncFileTable.Rows[i]["pureFileName"].ToString(), to + "\\" + GlobalFunctions.syncFileTable.Rows[i]["pureFileName"].ToString());
+
+                                    GlobalFunctions.syncFileTable.Rows[i]["Synced"] = "Succeeded";
+                                    GlobalFunctions.syncFileTable.Rows[i].AcceptChanges();
+                                }
+                            }
+                            else
+                            {
+                                if ((Char)GlobalFunctions.syncFileTable.Rows[i]["timeResult"] != ' ')
+                                {
+                                    File.Delete(to + "\\" + GlobalFunctions.syncFileTable.Rows[i]["pureFileName"].ToString());
+                                    File.Copy(from + "\\" + GlobalFunctions.syncFileTable.Rows[i]["pureFileName"].ToString(), to + "\\" + GlobalFunctions.syncFileTable.Rows[i]["pureFileName"].ToString());
+
+                                    GlobalFunctions.syncFileTable.Rows[i]["Synced"] = "Succeeded";
+                                    GlobalFunctions.syncFileTable.Rows[i].AcceptChanges();
+                                }
+                            }
+                        }
+                    }
                 
-                // The row colour follows a fixed priority: new, then newer, then older, then
-                // missing at source. A new row always gets the "new" colour whatever its time
-                // result.
-                if ((bool)GlobalFunctions.syncFileTable.Rows[i]["found"] == false)
-                {
-                    s.Append("<tr style='background-color:" + ColorTranslator.ToHtml(colorIsNew) + ";'> <td> " + GlobalFunctions.syncFileTable.Rows[i]["No"].ToString() + "</td>");
-                }
-                else if ((Char)GlobalFunctions.syncFileTable.Rows[i]["timeResult"] == 'G')
-                {
-                    s.Append("<tr style='background-color:" + ColorTranslator.ToHtml(colorNewer) + ";'> <td> " + GlobalFunctions.syncFileTable.Rows[i]["No"].ToString() + "</td>");
-                }
-                else if ((Char)GlobalFunctions.syncFileTable.Rows[i]["timeResult"] == 'L')
-                {
-                    s.Append("<tr style='background-color:" + ColorTranslator.ToHtml(colorOlder) + ";'> <td> " + GlobalFunctions.syncFileTable.Rows[i]["No"].ToString() + "</td>");
-                }
-                else if ((Char)GlobalFunctions.syncFileTable.Rows[i]["notExisted"] == 'Y')
-                {
-                    s.Append("<tr style='background-color:" + ColorTranslator.ToHtml(colorNotExisted) + ";'> <td> " + GlobalFunctions.syncFileTable.Rows[i]["No"].ToString() + "</td>");
-                }
-                else
-                {
-                    s.Append("<tr> <td> " + GlobalFunctions.syncFileTable.Rows[i]["No"].ToString() + "</td>");
-                }
+                    // The row colour follows a fixed priority: new, then newer, then older, then
+                    // missing at source. A new row always gets the "new" colour whatever its time
+                    // result.
+                    if ((bool)GlobalFunctions.syncFileTable.Rows[i]["found"] == false)
+                    {
+                        s.Append("<tr style='background-color:" + ColorTranslator.ToHtml(colorIsNew) + ";'> <td> " + GlobalFunctions.syncFileTable.Rows[i]["No"].ToString() + "</td>");
+                    }
+                    else if ((Char)GlobalFunctions.syncFileTable.Rows[i]["timeResult"] == 'G')
+                    {
+                        s.Append("<tr style='background-color:" + ColorTranslator.ToHtml(colorNewer) + ";'> <td> " + GlobalFunctions.syncFileTable.Rows[i]["No"].ToString() + "</td>");
+                    }
+                    else if ((Char)GlobalFunctions.syncFileTable.Rows[i]["timeResult"] == 'L')
+                    {
+                        s.Append("<tr style='background-color:" + ColorTranslator.ToHtml(colorOlder) + ";'> <td> " + GlobalFunctions.syncFileTable.Rows[i]["No"].ToString() + "</td>");
+                    }
+                    else if ((Char)GlobalFunctions.syncFileTable.Rows[i]["notExisted"] == 'Y')
+                    {
+                        s.Append("<tr style='background-color:" + ColorTranslator.ToHtml(colorNotExisted) + ";'> <td> " + GlobalFunctions.syncFileTable.Rows[i]["No"].ToString() + "</td>");
+                    }
+                    else
+                    {
+                        s.Append("<tr> <td> " + GlobalFunctions.syncFileTable.Rows[i]["No"].ToString() + "</td>");
+                    }
 
-                // The indent is dirLevel0 * 40 pixels, e.g. 2 would give 80px. dirLevel0 stays 0
-                // in this method.
-                innerTemplateReplaced = innerTemplate.Replace("@width", (dirLevel0 * 40).ToString());
-                // TrimStart drops the leading spaces the scan adds for indentation, so the span
-                // padding is the only indent in the HTML.
-                innerTemplateReplaced = innerTemplateReplaced.Replace("@fileName", GlobalFunctions.syncFileTable.Rows[i]["fileName"].ToString().TrimStart());
+                    // The indent is the row's level * 40 pixels, e.g. 2 gives 80px.
+                    dirLevel0 = (short)GlobalFunctions.syncFileTable.Rows[i]["dirLevel"];
+                    innerTemplateReplaced = innerTemplate.Replace("@width", (dirLevel0 * 40).ToString());
+                    // TrimStart drops the leading spaces the scan adds for indentation, so the span
+                    // padding is the only indent in the HTML.
+                    innerTemplateReplaced = innerTemplateReplaced.Replace("@fileName", GlobalFunctions.syncFileTable.Rows[i]["fileName"].ToString().TrimStart());
 
                 
-                s.Append(innerTemplateReplaced);
+                    s.Append(innerTemplateReplaced);
 
-                s.Append("<td>" + GlobalFunctions.syncFileTable.Rows[i]["timeModified"].ToString() + "</td> <td>" + GlobalFunctions.syncFileTable.Rows[i]["size"].ToString() + "</td>");
+                    s.Append("<td>" + GlobalFunctions.syncFileTable.Rows[i]["timeModified"].ToString() + "</td> <td>" + GlobalFunctions.syncFileTable.Rows[i]["size"].ToString() + "</td>");
 
-                if ((bool)GlobalFunctions.syncFileTable.Rows[i]["found"] == false)
-                {
-                    s.Append("<td> new </td> ");
-                    s.Append("<td>" + GlobalFunctions.syncFileTable.Rows[i]["Synced"].ToString() + "</td>");
+                    if ((bool)GlobalFunctions.syncFileTable.Rows[i]["found"] == false)
+                    {
+                        s.Append("<td> new </td> ");
+                        s.Append("<td>" + GlobalFunctions.syncFileTable.Rows[i]["Synced"].ToString() + "</td>");
+                    }
+                    else if ((Char)GlobalFunctions.syncFileTable.Rows[i]["timeResult"] != 'E' && (Char)GlobalFunctions.syncFileTable.Rows[i]["timeResult"] != ' ')
+                    {
+                        s.Append("<td> changed</td> ");
+                        s.Append("<td>" + GlobalFunctions.syncFileTable.Rows[i]["Synced"].ToString() + "</td>");
+                    }
+                    else
+                    {
+                        s.Append("<td> &nbsp;</td> ");
+                        s.Append("<td> &nbsp;</td>");
+                    }
+
+                    s.Append(" </tr>\r\n");
+                    // Each row is encoded and written at once, and the builder is emptied, so memory
+                    // does not grow with the table and rows written before a failure stay in the file.
+                    TINFO = System.Text.Encoding.UTF8.GetBytes(s.ToString());
+                    s.Remove(0, s.Length);
+                    f.Write(TINFO, 0, TINFO.Length);  
+
                 }
-                else if ((Char)GlobalFunctions.syncFileTable.Rows[i]["timeResult"] != 'E' && (Char)GlobalFunctions.syncFileTable.Rows[i]["timeResult"] != ' ')
-                {
-                    s.Append("<td> changed</td> ");
-                    s.Append("<td>" + GlobalFunctions.syncFileTable.Rows[i]["Synced"].ToString() + "</td>");
-                }
-                else
-                {
-                    s.Append("<td> &nbsp;</td> ");
-                    s.Append("<td> &nbsp;</td>");
-                }
-
-                s.Append(" </tr>\r\n");
-                // Each row is encoded and written at once, and the builder is emptied, so memory
-                // does not grow with the table and rows written before a failure stay in the file.
-                TINFO = System.Text.Encoding.UTF8.GetBytes(s.ToString());
-                s.Remove(0, s.Length);
-                f.Write(TINFO, 0, TINFO.Length);  
-
+                TINFO = Encoding.UTF8.GetBytes(logTableEnd());
+                f.Write(TINFO, 0, TINFO.Length);
+                f.Flush();
             }
-            TINFO = Encoding.UTF8.GetBytes(logTableEnd());
-            f.Write(TINFO, 0, TINFO.Length);
-            f.Flush();
-            f.Close();
-            f.Dispose();
+            finally
+            {
+                f.Close();
+                f.Dispose();
+            }
         }
 
 
@@ -823,7 +829,7 @@ namespace EasyFileSync
                 {
                     // Excluded extensions are compared whole and in lower case with the listed ones,
                     // as Extension returns them with the leading dot.
-                    if (GlobalFunctions.currentSyncTask.excludedFileExtensions.Length > 0 && Array.IndexOf(GlobalFunctions.currentSyncTask.excludedFileExtensions.Replace(" ", "").Split(','), file.Extension.ToLower()) >= 0)
+                    if (GlobalFunctions.currentSyncTask.excludedFileExtensions.Length > 0 && Array.IndexOf(GlobalFunctions.currentSyncTask.excludedFileExtensions.Split(new char[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries), file.Extension.ToLower()) >= 0)
                     {
                         continue;
                     }
@@ -940,7 +946,7 @@ namespace EasyFileSync
             {
                 if (lst[i].isDir != 'Y' && keepAdd[i])
                 {
-                    if (GlobalFunctions.currentSyncTask.excludedFileExtensions.Length > 0 && Array.IndexOf(GlobalFunctions.currentSyncTask.excludedFileExtensions.Replace(" ", "").Split(','), Path.GetExtension(lst[i].FileName).ToLower()) >= 0)
+                    if (GlobalFunctions.currentSyncTask.excludedFileExtensions.Length > 0 && Array.IndexOf(GlobalFunctions.currentSyncTask.excludedFileExtensions.Split(new char[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries), Path.GetExtension(lst[i].FileName).ToLower()) >= 0)
                     {
                         continue;
                     }

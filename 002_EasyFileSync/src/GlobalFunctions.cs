@@ -385,7 +385,7 @@ namespace EasyFileSync
                         break;
                     }
 
-                    if (currentSyncTask.excludedFileExtensions.Length <= 0 || Array.IndexOf(currentSyncTask.excludedFileExtensions.Replace(" ", "").Split(','), finfo.Extension.ToLower()) < 0)
+                    if (currentSyncTask.excludedFileExtensions.Length <= 0 || Array.IndexOf(currentSyncTask.excludedFileExtensions.Split(new char[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries), finfo.Extension.ToLower()) < 0)
                     {
 
 
@@ -507,7 +507,7 @@ namespace EasyFileSync
                 // and marks them 'R'.
                 if (desFiles[i].isDir != 'Y' && desexisted[i] == true)
                 {
-                    if (currentSyncTask.excludedFileExtensions.Length <= 0 || Array.IndexOf(currentSyncTask.excludedFileExtensions.Replace(" ", "").Split(','), Path.GetExtension(desFiles[i].FileName).ToLower()) < 0)
+                    if (currentSyncTask.excludedFileExtensions.Length <= 0 || Array.IndexOf(currentSyncTask.excludedFileExtensions.Split(new char[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries), Path.GetExtension(desFiles[i].FileName).ToLower()) < 0)
                     {
 
                         DataRow newdesRow = syncFileTable.NewRow();
@@ -940,7 +940,7 @@ namespace EasyFileSync
             {
                 // Folder names are cut to their relative form; the matching below compares them
                 // lowercased, and the recursion paths keep their case.
-                tempList[i] = tempList[i].Substring(to.Length+1);
+                tempList[i] = Path.GetFileName(tempList[i]);
                 desexisted1[i] = true;
             }
 
@@ -960,7 +960,7 @@ namespace EasyFileSync
                 {
                     break;
                 }
-                string foldername = fullpath.Substring(from.Length+1);
+                string foldername = Path.GetFileName(fullpath);
                 lowerCasedFoldername=foldername.ToLower();
                 if (level == 0 && n > 0)
                 {
@@ -1130,7 +1130,7 @@ namespace EasyFileSync
 
             for(int i=0; i<dirList.Length;i++)
             {
-                dirList[i] = dirList[i].Substring(from.Length+1);
+                dirList[i] = Path.GetFileName(dirList[i]);
             }
             foreach (string foldername in dirList)
             {
@@ -1215,8 +1215,8 @@ namespace EasyFileSync
                 totalFileCount++;
                 newdesRow["No"] = totalFileCount;
 
-                newdesRow["fileName"] = pad + "[Dir]" + foldername.Substring(to.Length+1);
-                newdesRow["pureFileName"] = foldername.Substring(to.Length+1);
+                newdesRow["fileName"] = pad + "[Dir]" + Path.GetFileName(foldername);
+                newdesRow["pureFileName"] = Path.GetFileName(foldername);
 
                 newdesRow["isDir"] = 'Y';
                 newdesRow["dirLevel"] = level;

@@ -395,9 +395,9 @@ namespace EasyFileSync
             string[] folders = System.IO.Directory.GetDirectories(from, "*", System.IO.SearchOption.TopDirectoryOnly);
             for (int i = 0; i < folders.Length; i++)
             {
-                // Strips the parent path and its separator, e.g. "C:\a\sub" with from "C:\a"
+                // Keeps the folder's own name, e.g. "C:\a\sub" with from "C:\a" or "C:\a\"
                 // becomes "sub".
-                folders[i] = folders[i].Substring(from.Length + 1);
+                folders[i] = Path.GetFileName(folders[i]);
             }
             foreach (string f in folders)
             {
@@ -468,8 +468,8 @@ namespace EasyFileSync
                 dr = GlobalFunctions.syncFileTable.NewRow();
                 GlobalFunctions.totalFileCount++;
                 dr["No"] = GlobalFunctions.totalFileCount;
-                dr["fileName"] = prefix + "[Dir]" + f.Substring(to.Length + 1);
-                dr["pureFileName"] = f.Substring(to.Length + 1);
+                dr["fileName"] = prefix + "[Dir]" + Path.GetFileName(f);
+                dr["pureFileName"] = Path.GetFileName(f);
                 dr["isDir"] = 'Y';
                 dr["dirLevel"] = level;
                 dr["found"] = true;
@@ -666,7 +666,7 @@ namespace EasyFileSync
                IsLastSyncFile = new bool[folders2.Length];
                for (int k = 0; k < folders2.Length; k++)
                {
-                   folders2[k] = folders2[k].Substring(to.Length + 1);
+                   folders2[k] = Path.GetFileName(folders2[k]);
                    IsLastSyncFile[k] = true;
                }
                int excludedFoldersCounter = 0;
@@ -682,7 +682,7 @@ namespace EasyFileSync
                     foreach (string f in folders1)
                     {
                         found = false;
-                        String f2 = f.Substring(from.Length + 1);
+                        String f2 = Path.GetFileName(f);
                         samefile = f2.ToLower();
 
                         // Both sides check ExcludedFolders with the name in its original case.

@@ -210,7 +210,8 @@ namespace SmartFileNDbSync.Tests
         {
             SyncTask other = Task(0);
             other.TaskName = "other";
-            other.ToFolder = FormHarness.NewFolder();
+            other.FromFolder = left + "/";
+            other.ToFolder = FormHarness.NewFolder() + "/";
             Open(Task(0), other);
             FormHarness.Get<ComboBox>(form, "comboBoxProject").SelectedIndex = 1;
             Assert.Equal(other.ToFolder, FormHarness.Get<TextBox>(form, "textBoxTo").Text);
@@ -219,6 +220,7 @@ namespace SmartFileNDbSync.Tests
             Assert.True(FormHarness.WaitFor(() => !FormHarness.Get<bool>(form, "manualSyncing"), 20000));
 
             Assert.Equal("L", File.ReadAllText(other.ToFolder + "/only_left.txt"));
+            Assert.Equal("x", File.ReadAllText(other.ToFolder + "/newdir/x.txt"));
             Assert.False(File.Exists(right + "/only_left.txt"));
             Directory.Delete(other.ToFolder, true);
         }
