@@ -216,10 +216,6 @@ namespace EasyFileSync
         {
             try
             {
-                // The old file is deleted before the new one is written. If building or saving the
-                // document throws after this point, the previous file is already gone.
-                if (File.Exists(aSyncSettings.ProjectFileName))
-                    File.Delete(aSyncSettings.ProjectFileName);
                 XDocument lxmlDoc = new XDocument(new XDeclaration("1.0", "utf-8", "yes"),
                                                     new XComment(aSyncSettings.ProjectComment));
                 XElement lSyncProject = new XElement("SyncProject");
@@ -246,7 +242,12 @@ namespace EasyFileSync
                     lSyncProject.Add(lTasks);
                 }
                 lxmlDoc.Add(lSyncProject);
-                lxmlDoc.Save(aSyncSettings.ProjectFileName);
+                // The document is written beside the old file first, and the old file is replaced
+                // only once that write has succeeded, so a failed save leaves it as it was.
+                lxmlDoc.Save(aSyncSettings.ProjectFileName + ".new");
+                if (File.Exists(aSyncSettings.ProjectFileName))
+                    File.Delete(aSyncSettings.ProjectFileName);
+                File.Move(aSyncSettings.ProjectFileName + ".new", aSyncSettings.ProjectFileName);
             }
             catch (Exception e)
             {
@@ -255,15 +256,13 @@ namespace EasyFileSync
         }
 
         /// <summary>
-        /// Same layout and delete-then-write order as the backup overload, for file-sync tasks.
+        /// Same layout and write-then-replace order as the backup overload, for file-sync tasks.
         /// </summary>
         public static void SaveSettings(SyncSettings aSyncSettings)
         {
 
             try
             {
-                if (File.Exists(aSyncSettings.ProjectFileName))
-                    File.Delete(aSyncSettings.ProjectFileName);
                 XDocument lxmlDoc = new XDocument(new XDeclaration("1.0", "utf-8", "yes"),
                                                     new XComment(aSyncSettings.ProjectComment));
                 XElement lSyncProject = new XElement("SyncProject");
@@ -285,7 +284,10 @@ namespace EasyFileSync
                     lSyncProject.Add(lTasks);
                 }
                 lxmlDoc.Add(lSyncProject);
-                lxmlDoc.Save(aSyncSettings.ProjectFileName);
+                lxmlDoc.Save(aSyncSettings.ProjectFileName + ".new");
+                if (File.Exists(aSyncSettings.ProjectFileName))
+                    File.Delete(aSyncSettings.ProjectFileName);
+                File.Move(aSyncSettings.ProjectFileName + ".new", aSyncSettings.ProjectFileName);
             }
             catch (Exception e)
             {

@@ -38,5 +38,24 @@ namespace SmartFileNDbSync.Tests
             Assert.Equal("ftpuser", GSEncryption.Decrypt(read.SyncTasks[0].ToFtpUserName));
             Assert.Equal("pa55 wörd", GSEncryption.Decrypt(read.SyncTasks[0].ToFtpPs));
         }
+
+        [Fact]
+        public void SaveSettings_ThatFails_KeepsTheSavedProject()
+        {
+            string file = Path.GetTempFileName();
+            SyncSettings settings = new SyncSettings { ProjectFileName = file, ProjectName = "p", ProjectComment = "c",
+                SyncTasks = new List<SyncTask> { FormHarness.NewTask("t", "a", "b") } };
+            SettingXml.SaveSettings(settings);
+            string saved = File.ReadAllText(file);
+            BackupSettingsSqlDb backups = new BackupSettingsSqlDb { ProjectFileName = file, backupSqlDbTasks = new List<BackupSqlDbTask>() };
+
+            settings.ProjectName = null;
+            Assert.ThrowsAny<System.Exception>(() => SettingXml.SaveSettings(settings));
+            Assert.ThrowsAny<System.Exception>(() => SettingXml.SaveSettings(backups));
+            string kept = File.ReadAllText(file);
+            File.Delete(file);
+
+            Assert.Equal(saved, kept);
+        }
     }
 }
