@@ -93,8 +93,8 @@ namespace EasyFileSync
         }
 
         /// <summary>
-        /// Removes an existing file at the path only after the user answers Yes. After that it only
-        /// stores the project name and writes nothing.
+        /// Replaces an existing file at the path only after the user answers Yes, and writes the
+        /// project with its name there.
         /// </summary>
         private void SaveProject_Click(object sender, EventArgs e)
         {
@@ -102,13 +102,12 @@ namespace EasyFileSync
             {
                 if (System.IO.File.Exists(lblFileName.Text))
                 {
-                    if (MessageBox.Show("File existed, are you sure you want to replace it <Yes/No>?", "Confirm", MessageBoxButtons.YesNo) == DialogResult.Yes)
-                        System.IO.File.Delete(lblFileName.Text);
-                    else
+                    if (MessageBox.Show("File existed, are you sure you want to replace it <Yes/No>?", "Confirm", MessageBoxButtons.YesNo) != DialogResult.Yes)
                         return;
                 }
 
                 aSyncSettings.ProjectName = txtProjectName.Text;
+                SettingXml.SaveSettings(aSyncSettings);
 
             }
             else
@@ -174,9 +173,9 @@ namespace EasyFileSync
                 txtHours.Text = "3";
             }
 
-            // A new task is appended with TaskNo = maxTaskNo; otherwise the task at taskIndex is
-            // overwritten in place.
-            if (isNewTask)
+            // A new task, or the first task of a project that has none, is appended with TaskNo =
+            // maxTaskNo; otherwise the task at taskIndex is overwritten in place.
+            if (isNewTask || aSyncSettings.SyncTasks.Count == 0)
             {
                 SyncTask aSyncTask = new SyncTask();
 
@@ -344,6 +343,7 @@ namespace EasyFileSync
                     aSyncTask.Direction = 3;
 
                 aSyncSettings.SyncTasks[taskIndex] = aSyncTask;
+                cbBoxTasks.Items[taskIndex] = aSyncTask.TaskName;
             }
 
             // The whole project, not just this task, is written to aSyncSettings.ProjectFileName
@@ -398,12 +398,12 @@ namespace EasyFileSync
             folderBrowserDialog1.SelectedPath = previousFolder;
             if (folderBrowserDialog1.ShowDialog() == DialogResult.OK)
             {
-                // Only the last path segment is kept, so C:\src\app\bin is stored as "bin". For a
-                // drive root such as C:\ the name is empty, IndexOf returns 0 and nothing is
-                // appended.
+                // Only the last path segment is kept, so C:\src\app\bin is stored as "bin", and it is
+                // appended unless it is already one of the listed names. For a drive root such as C:\
+                // the name is empty and nothing is appended.
                 int lastSlash = folderBrowserDialog1.SelectedPath.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
                 string theFolder = folderBrowserDialog1.SelectedPath.Substring(lastSlash + 1);
-                if (txtExcludedFolders.Text.IndexOf(theFolder) < 0)
+                if (theFolder.Length > 0 && Array.IndexOf(txtExcludedFolders.Text.Split(','), theFolder) < 0)
                 {
                     if (txtExcludedFolders.Text.Trim().Length == 0)
                     {
@@ -499,7 +499,7 @@ namespace EasyFileSync
         {
             OpenFileDialog dialog = new OpenFileDialog();
             dialog.DefaultExt = "*.xml";
-            dialog.InitialDirectory = Environment.SpecialFolder.Personal.ToString();
+            dialog.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
             if (dialog.ShowDialog() == DialogResult.OK)
             {
                 txtProjectName.Text = "";
@@ -618,11 +618,12 @@ namespace EasyFileSync
 
         /// <summary>
         /// Removes the selected task from both lists at the same index, writes the project at once
-        /// and selects the first remaining task. maxTaskNo is left unchanged.
+        /// and selects the first remaining task. With no task there is nothing to remove.
+        /// maxTaskNo is left unchanged.
         /// </summary>
         private void DeleteTask_Click(object sender, EventArgs e)
         {
-            if (MessageBox.Show("Are you sure you want to delete this task <Y/N>?", "Confirm", MessageBoxButtons.YesNo) == DialogResult.Yes)
+            if (cbBoxTasks.Items.Count > 0 && MessageBox.Show("Are you sure you want to delete this task <Y/N>?", "Confirm", MessageBoxButtons.YesNo) == DialogResult.Yes)
             {
                 aSyncSettings.SyncTasks.Remove(aSyncSettings.SyncTasks[taskIndex]);
                 cbBoxTasks.Items.Remove(cbBoxTasks.Items[taskIndex]);

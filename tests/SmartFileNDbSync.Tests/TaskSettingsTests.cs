@@ -89,7 +89,7 @@ namespace SmartFileNDbSync.Tests
         }
 
         [Fact]
-        public void DeleteTask_KeepsTheOtherTaskAndTheDialogGoesOn()
+        public void DeleteTask_KeepsTheOtherTaskAndTheDialogGoesOn_AlsoWithNoTaskLeft()
         {
             string file = Path.GetTempFileName();
 
@@ -101,9 +101,34 @@ namespace SmartFileNDbSync.Tests
 
                 Assert.Equal(0, FormHarness.Get<ComboBox>(dialog, "cbBoxTasks").SelectedIndex);
                 Assert.Equal("two", FormHarness.Get<TextBox>(dialog, "txtTaskName").Text);
+                Assert.Equal("two", ReadProject(file).SyncTasks.Single().TaskName);
+
+                FormHarness.Click(dialog, "DeleteTask_Click");
+                FormHarness.Click(dialog, "DeleteTask_Click");
+                Assert.Empty(ReadProject(file).SyncTasks);
+                Type(dialog, "txtTaskName", "three");
+                FormHarness.Click(dialog, "SaveTask_Click");
             }
 
-            Assert.Equal("two", ReadProject(file).SyncTasks.Single().TaskName);
+            Assert.Equal("three", ReadProject(file).SyncTasks.Single().TaskName);
+        }
+
+        [Fact]
+        public void SaveProject_OverTheOpenedFile_WritesTheProject()
+        {
+            string file = Path.GetTempFileName();
+
+            using (FormHarness harness = new FormHarness())
+            using (TaskSettings dialog = EditProject(file, "old name", FormHarness.NewTask("one", "/tmp/a", "/tmp/b")))
+            {
+                SettingXml.SaveSettings(SettingXml.EasySyncSettings);
+                Type(dialog, "txtProjectName", "new name");
+                FormHarness.Click(dialog, "SaveProject_Click");
+            }
+
+            SyncSettings read = ReadProject(file);
+            Assert.Equal("new name", read.ProjectName);
+            Assert.Equal("one", read.SyncTasks.Single().TaskName);
         }
     }
 }
