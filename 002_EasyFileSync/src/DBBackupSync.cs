@@ -34,8 +34,8 @@ namespace EasyFileSync
                         // catch appends that message to the result.
                         if ((DateTime.Now.Hour) % SettingXml.EasyDbSyncSettings.backupSqlDbTasks[taskNo].Hours == 0)
                         {
-                            // Synced holds the hour of the last run, so repeated timer ticks
-                            // within the same hour back up only once.
+                            // Synced holds the hour of the last run (-1 for none), so repeated
+                            // timer ticks within the same hour back up only once.
                             if(SettingXml.EasyDbSyncSettings.backupSqlDbTasks[taskNo].Synced != DateTime.Now.Hour)
                             {
                                 GsUpdate.WriteLog("Backup DB task: " + SettingXml.EasyDbSyncSettings.backupSqlDbTasks[taskNo].TaskName);
@@ -75,11 +75,11 @@ namespace EasyFileSync
                                 #region build DbName list
 
                                 dbName.Clear();
-                                // A DbNames string of two characters or fewer yields no databases,
-                                // so the task backs up nothing but still cleans and syncs. Each
-                                // entry is trimmed only when it is passed as a parameter, so file
-                                // names keep any spaces around the commas.
-                                if (SettingXml.EasyDbSyncSettings.backupSqlDbTasks[taskNo].DbNames.Length > 2)
+                                // An empty DbNames string yields no databases, so the task backs
+                                // up nothing but still cleans and syncs. Each entry is trimmed
+                                // only when it is passed as a parameter, so file names keep any
+                                // spaces around the commas.
+                                if (SettingXml.EasyDbSyncSettings.backupSqlDbTasks[taskNo].DbNames.Length > 0)
                                 {
                                     string[] strDbNames = SettingXml.EasyDbSyncSettings.backupSqlDbTasks[taskNo].DbNames.Split(new char[] { ',' });
                                     for (int i = 0; i < strDbNames.Length; i++)
@@ -177,18 +177,19 @@ namespace EasyFileSync
                             }
                             else if (SettingXml.EasyDbSyncSettings.backupSqlDbTasks[taskNo].Synced == DateTime.Now.Hour)
                             {
-                                // Clearing Synced late in the hour lets the task run again when
-                                // this hour comes round the next day. When Hours is 1, the next
-                                // hour differs from Synced anyway.
-                                if((DateTime.Now.Minute > 55))
-                                    SettingXml.EasyDbSyncSettings.backupSqlDbTasks[taskNo].Synced = 0;
+                                // Backedup keeps the minute of the last run, so a minute before it
+                                // means this hour has come round again on a later day with no tick
+                                // in between; clearing Synced then lets the task run again. When
+                                // Hours is 1, the next hour differs from Synced anyway.
+                                if (DateTime.Now.Minute < SettingXml.EasyDbSyncSettings.backupSqlDbTasks[taskNo].Backedup)
+                                    SettingXml.EasyDbSyncSettings.backupSqlDbTasks[taskNo].Synced = -1;
                             }
                         }
                         else
                         {
-                            // Outside a matching hour, Synced is cleared so the next matching hour
-                            // is not mistaken for one already done.
-                            SettingXml.EasyDbSyncSettings.backupSqlDbTasks[taskNo].Synced = 0;
+                            // Outside a matching hour, Synced is cleared so the next matching hour,
+                            // hour 0 included, is not mistaken for one already done.
+                            SettingXml.EasyDbSyncSettings.backupSqlDbTasks[taskNo].Synced = -1;
                         }
                     }
                     catch (Exception Ex)

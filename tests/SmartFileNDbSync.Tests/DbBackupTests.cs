@@ -17,7 +17,7 @@ namespace SmartFileNDbSync.Tests
         public const string User = "backup";
         public const string Password = "b@ckup pw";
         public readonly StandIn Server = new StandIn("stubs/sqlserver/sqlserver.py",
-            "--user " + User + " --password " + StandIn.Quote(Password) + " --databases sales,stock");
+            "--user " + User + " --password " + StandIn.Quote(Password) + " --databases sales,stock,hr");
 
         public void Dispose()
         {
@@ -141,18 +141,19 @@ namespace SmartFileNDbSync.Tests
         }
 
         [Fact]
-        public void Timer_BacksUpATaskOnceInItsHour()
+        public void Timer_BacksUpEachTaskOnceInItsHour()
         {
-            Run(Task("one", "sales", SqlServerFixture.Password));
+            Run(Task("one", "sales", SqlServerFixture.Password), Task("two", "hr", SqlServerFixture.Password));
             Assert.True(FormHarness.Get<System.Windows.Forms.Timer>(form, "timerDbBackup").Enabled);
 
-            foreach (string f in Backups("one"))
+            foreach (string f in Backups("one").Concat(Backups("two")))
             {
                 File.Delete(f);
             }
             FormHarness.Click(form, "timerDbBackup_Tick");
             Assert.True(FormHarness.WaitFor(() => !FormHarness.Get<System.ComponentModel.BackgroundWorker>(form, "backgroundWorker1").IsBusy, 30000));
             Assert.Single(Backups("one"));
+            Assert.Single(Backups("two"));
 
             File.Delete(Backups("one")[0]);
             FormHarness.Click(form, "timerDbBackup_Tick");
