@@ -17,4 +17,4 @@ dotnet build SmartFileNDbSync.slnx -c Release -nologo -v q
 # The mpr.dll stand-in (stubs/mpr). Mono finds libmpr.so for mpr.dll next to the program; the
 # tests load it from their own build folder and find it through LD_LIBRARY_PATH=stubs/mpr.
 bash stubs/mpr/build.sh
-cp stubs/mpr/libmpr.so 002_EasyFileSync/bin/Release/net48/
+cp stubs/mpr/libmpr.so EasyFileSync/bin/Release/net48/

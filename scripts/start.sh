@@ -25,7 +25,7 @@ export MONO_IOMAP=all
 # MONO_IOMAP=all, \\localhost\share\... is the folder /localhost/share/...
 export MPR_STUB_USER=demo MPR_STUB_PASSWORD=demo
 mkdir -p /localhost/share
-exe=002_EasyFileSync/bin/Release/net48/SmartFileNDbSync.exe
+exe=EasyFileSync/bin/Release/net48/SmartFileNDbSync.exe
 if [ -n "${DISPLAY:-}" ]; then
     mono "$exe"
 else

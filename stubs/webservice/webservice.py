@@ -1,7 +1,7 @@
 #!/usr/bin/python3
 """A small stand-in for the maker's web service, which cannot be had here.
 
-It answers the calls that RaldeNo.RalbeMex (001_RaldeNo/src/JaldeNo.cs) makes, in the form each
+It answers the calls that RaldeNo.RalbeMex (RaldeNo/src/JaldeNo.cs) makes, in the form each
 call reads, under the path prefix /WcfWebService.svc/v2, on 127.0.0.1 only. Standard library only;
 run it with Debian's /usr/bin/python3:
 
