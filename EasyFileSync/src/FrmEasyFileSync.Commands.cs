@@ -35,8 +35,8 @@ namespace EasyFileSync
 
                 // The header is written before any row, and logTableEnd is written after the last one,
                 // so the HTML stays well formed as long as the loop finishes.
-                Byte[] TINFO = System.Text.Encoding.UTF8.GetBytes(logHeader());            
-                f.Write(TINFO, 0, TINFO.Length);
+                Byte[] bytes = System.Text.Encoding.UTF8.GetBytes(logHeader());            
+                f.Write(bytes, 0, bytes.Length);
             
                 string from = GlobalFunctions.currentSyncTask.FromFolder;
                 string to = GlobalFunctions.currentSyncTask.ToFolder;
@@ -246,13 +246,13 @@ namespace EasyFileSync
                     s.Append(" </tr>\r\n");
                     // Each row is encoded and written at once, and the builder is emptied, so memory
                     // does not grow with the table and rows written before a failure stay in the file.
-                    TINFO = System.Text.Encoding.UTF8.GetBytes(s.ToString());
+                    bytes = System.Text.Encoding.UTF8.GetBytes(s.ToString());
                     s.Remove(0, s.Length);
-                    f.Write(TINFO, 0, TINFO.Length);  
+                    f.Write(bytes, 0, bytes.Length);  
 
                 }
-                TINFO = Encoding.UTF8.GetBytes(logTableEnd());
-                f.Write(TINFO, 0, TINFO.Length);
+                bytes = Encoding.UTF8.GetBytes(logTableEnd());
+                f.Write(bytes, 0, bytes.Length);
                 f.Flush();
             }
             finally
@@ -858,19 +858,19 @@ namespace EasyFileSync
                             // Times are compared to the minute, as the listing gives them. An
                             // older Unix-style entry gives the day only (00:00), and is then
                             // compared by date. For example, 10:00 and 15:30 on one day give 'L'.
-                            localTicks = (lst[i].LastTimeModifed.TimeOfDay.Ticks == 0 ? file.LastWriteTime.Date : file.LastWriteTime).Ticks / TimeSpan.TicksPerMinute;
-                            remoteTicks = lst[i].LastTimeModifed.Ticks / TimeSpan.TicksPerMinute;
+                            localTicks = (lst[i].LastTimeModified.TimeOfDay.Ticks == 0 ? file.LastWriteTime.Date : file.LastWriteTime).Ticks / TimeSpan.TicksPerMinute;
+                            remoteTicks = lst[i].LastTimeModified.Ticks / TimeSpan.TicksPerMinute;
 
                             if (localTicks > remoteTicks)
                             {
                                 row["timeResult"] = 'G';
-                                row["timeModified"] = string.Format("{0:yyyy-MM-dd HH:mm:ss} > {1:yyyy-MM-dd HH:mm:ss}", file.LastWriteTime, lst[i].LastTimeModifed);
+                                row["timeModified"] = string.Format("{0:yyyy-MM-dd HH:mm:ss} > {1:yyyy-MM-dd HH:mm:ss}", file.LastWriteTime, lst[i].LastTimeModified);
                                 row["direction"] = 'L';
                             }
                             else if (localTicks < remoteTicks)
                             {
                                 row["timeResult"] = 'L';
-                                row["timeModified"] = string.Format("{0:yyyy-MM-dd HH:mm:ss} < {1:yyyy-MM-dd HH:mm:ss}", file.LastWriteTime, lst[i].LastTimeModifed);
+                                row["timeModified"] = string.Format("{0:yyyy-MM-dd HH:mm:ss} < {1:yyyy-MM-dd HH:mm:ss}", file.LastWriteTime, lst[i].LastTimeModified);
                                 row["direction"] = 'R';
                             }
                             else
@@ -962,7 +962,7 @@ namespace EasyFileSync
                     row["synced"] = 'N';
                     row["sizeResult"] = ' ';
                     row["size"] = string.Format("des={0}", lst[i].size);
-                    row["timeModified"] = string.Format("des={0:yyyy-MM-dd HH:mm:ss}", lst[i].LastTimeModifed);
+                    row["timeModified"] = string.Format("des={0:yyyy-MM-dd HH:mm:ss}", lst[i].LastTimeModified);
                     row["timeResult"] = ' ';
                     row["notExisted"] = 'Y';
                     row["direction"] = 'L';

@@ -513,7 +513,7 @@ namespace EasyFileSync
                 IsLastSyncFile[k] = true;
             }
 
-            long txt, dst;
+            long fromTime, toTime;
             string samefile;
 
             foreach (FileInfo f in fi1)
@@ -552,16 +552,16 @@ namespace EasyFileSync
                         // Times are compared in whole seconds, because the integer division drops
                         // sub-second ticks. For example, 10:00:00.2 and 10:00:00.9 count as equal
                         // ('E').
-                        txt = f.LastWriteTime.Ticks / TimeSpan.TicksPerSecond;
-                        dst = fi2[j].LastWriteTime.Ticks / TimeSpan.TicksPerSecond;
+                        fromTime = f.LastWriteTime.Ticks / TimeSpan.TicksPerSecond;
+                        toTime = fi2[j].LastWriteTime.Ticks / TimeSpan.TicksPerSecond;
 
-                        if (txt > dst)
+                        if (fromTime > toTime)
                         {
                             r["timeResult"] = 'G';
                             r["direction"] = 'L';
                             r["timeModified"] = string.Format("{0:yyyy-MM-dd HH:mm:ss} > {1:yyyy-MM-dd HH:mm:ss}", f.LastWriteTime, fi2[j].LastWriteTime);
                         }
-                        else if (txt < dst)
+                        else if (fromTime < toTime)
                         {
                             r["timeResult"] = 'L';
                             r["direction"] = 'R';

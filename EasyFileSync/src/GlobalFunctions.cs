@@ -83,7 +83,7 @@ namespace EasyFileSync
 		public struct FtpDirectoryList
 		{
 			public string FileName;
-			public DateTime LastTimeModifed;
+			public DateTime LastTimeModified;
             public long size;
             public char isDir;
 		}
@@ -93,7 +93,7 @@ namespace EasyFileSync
 		/// date and directory flag. Any failure, whether network, login or parsing, is rethrown as
 		/// a plain Exception that keeps only the message.
 		/// </summary>
-		public static FtpDirectoryList[] ReadFileDirFromFtp(string url, string userName, string passwordng)
+		public static FtpDirectoryList[] ReadFileDirFromFtp(string url, string userName, string password)
 		{
 
 			FtpDirectoryList[] filelist = null;
@@ -104,7 +104,7 @@ namespace EasyFileSync
 
 				ftpRequest.Method = "LIST";
 
-				ftpRequest.Credentials = new NetworkCredential(userName, passwordng);
+				ftpRequest.Credentials = new NetworkCredential(userName, password);
 
 				string lst = "";
 				using (FtpWebResponse response = (FtpWebResponse)ftpRequest.GetResponse())
@@ -252,7 +252,7 @@ namespace EasyFileSync
 
                 DateTime lastModified = new DateTime(2000+int.Parse(year), int.Parse(mon), int.Parse(day),
                     int.Parse(hour)+ap, int.Parse(minute), 0);
-                retFtpDirectoryList.LastTimeModifed = lastModified;
+                retFtpDirectoryList.LastTimeModified = lastModified;
 
 
 				fileList[i] = retFtpDirectoryList;
@@ -332,7 +332,7 @@ namespace EasyFileSync
 						lastModified = new DateTime(int.Parse(Year), ConvertMonth(Mon), int.Parse(day), 0, 0, 0);
 
 					}
-					retFtpDirectoryList.LastTimeModifed = lastModified;
+					retFtpDirectoryList.LastTimeModified = lastModified;
 
 					fileList[i] = retFtpDirectoryList;
 					i++;
@@ -412,13 +412,13 @@ namespace EasyFileSync
                                 // FTP listing times carry no seconds, and older Unix-style entries
                                 // no time (00:00), so the times are compared to the minute, or by
                                 // calendar date when the listing gives no time.
-                                fromTime = (desFiles[i].LastTimeModifed.TimeOfDay.Ticks == 0 ? finfo.LastWriteTime.Date : finfo.LastWriteTime).Ticks / TimeSpan.TicksPerMinute;
-                                toTime = desFiles[i].LastTimeModifed.Ticks / TimeSpan.TicksPerMinute;
+                                fromTime = (desFiles[i].LastTimeModified.TimeOfDay.Ticks == 0 ? finfo.LastWriteTime.Date : finfo.LastWriteTime).Ticks / TimeSpan.TicksPerMinute;
+                                toTime = desFiles[i].LastTimeModified.Ticks / TimeSpan.TicksPerMinute;
                                 if (fromTime > toTime)
                                 {
                                     newcpuRow["timeResult"] = 'G';
                                     newcpuRow["timeModified"] = string.Format("{0:yyyy-MM-dd HH:mm:ss} > {1:yyyy-MM-dd HH:mm:ss}",
-                                        finfo.LastWriteTime, desFiles[i].LastTimeModifed);
+                                        finfo.LastWriteTime, desFiles[i].LastTimeModified);
 
                                     newcpuRow["direction"] = 'L';
                                 }
@@ -426,7 +426,7 @@ namespace EasyFileSync
                                 {
                                     newcpuRow["timeResult"] = 'L';
                                     newcpuRow["timeModified"] = string.Format("{0:yyyy-MM-dd HH:mm:ss} < {1:yyyy-MM-dd HH:mm:ss}",
-                                        finfo.LastWriteTime, desFiles[i].LastTimeModifed);
+                                        finfo.LastWriteTime, desFiles[i].LastTimeModified);
 
                                     newcpuRow["direction"] = 'R';
                                 }
@@ -523,7 +523,7 @@ namespace EasyFileSync
                         newdesRow["sizeResult"] = ' ';
                         newdesRow["size"] = string.Format("des={0}", desFiles[i].size);
                         newdesRow["timeModified"] = string.Format("des={0:yyyy-MM-dd HH:mm:ss}",
-                            desFiles[i].LastTimeModifed);
+                            desFiles[i].LastTimeModified);
                         newdesRow["timeResult"] = ' ';
 
                         newdesRow["notExisted"] = 'Y';

@@ -15,7 +15,7 @@ namespace EasyFileSync
 
         public static string SoftwareId = "967";
         public static string SoftwareName = "SmartFileNDbSync";
-        public static string SoftwareAssembleName = "SmartFileNDbSync.exe";
+        public static string SoftwareAssemblyName = "SmartFileNDbSync.exe";
         /// <summary>
         /// Get updating path in the APPDATA folder.
         /// </summary>

@@ -72,30 +72,30 @@ namespace EasyFileSync
                                 foreach (var le in lSyncTask)
                                 {
                                     BackupSqlDbTask lBackupSqlDbTask = new BackupSqlDbTask();
-                                    Type tyep = lBackupSqlDbTask.GetType();
-                                    PropertyInfo[] pros = tyep.GetProperties();
-                                    for (int i = 0; i < pros.Length; i++)
+                                    Type type = lBackupSqlDbTask.GetType();
+                                    PropertyInfo[] props = type.GetProperties();
+                                    for (int i = 0; i < props.Length; i++)
                                     {
                                         // A property with no matching element is reset to 0 for
                                         // int or "" for anything else. Any public property that is
                                         // neither int nor string would fail in SetValue here.
-                                        if (le.Element(pros[i].Name) != null)
+                                        if (le.Element(props[i].Name) != null)
                                         {
-                                            var ss = le.Element(pros[i].Name).Value;
+                                            var ss = le.Element(props[i].Name).Value;
                                             // int.Parse throws on empty or non-numeric text, such
                                             // as "", "abc" or a value beyond Int32. The whole load
                                             // then fails through the catch below.
-                                            if (pros[i].PropertyType == typeof(int))
-                                                pros[i].SetValue(lBackupSqlDbTask, int.Parse(ss), null);
+                                            if (props[i].PropertyType == typeof(int))
+                                                props[i].SetValue(lBackupSqlDbTask, int.Parse(ss), null);
                                             else
-                                                pros[i].SetValue(lBackupSqlDbTask, ss, null);
+                                                props[i].SetValue(lBackupSqlDbTask, ss, null);
                                         }
                                         else
                                         {
-                                            if (pros[i].PropertyType == typeof(int))
-                                                pros[i].SetValue(lBackupSqlDbTask, 0, null);
+                                            if (props[i].PropertyType == typeof(int))
+                                                props[i].SetValue(lBackupSqlDbTask, 0, null);
                                             else
-                                                pros[i].SetValue(lBackupSqlDbTask, "", null);
+                                                props[i].SetValue(lBackupSqlDbTask, "", null);
                                         }
                                     }
                                     // Tasks are appended, not replaced. Reading the same file
@@ -146,24 +146,24 @@ namespace EasyFileSync
                                 foreach (var le in lSyncTask)
                                 {
                                     SyncTask lSyncTask1 = new SyncTask();
-                                    Type tyep = lSyncTask1.GetType();
-                                    PropertyInfo[] pros = tyep.GetProperties();
-                                    for (int i = 0; i < pros.Length; i++)
+                                    Type type = lSyncTask1.GetType();
+                                    PropertyInfo[] props = type.GetProperties();
+                                    for (int i = 0; i < props.Length; i++)
                                     {
-                                        if (le.Element(pros[i].Name) != null)
+                                        if (le.Element(props[i].Name) != null)
                                         {
-                                            var ss = le.Element(pros[i].Name).Value;
-                                            if (pros[i].PropertyType == typeof(int))
-                                                pros[i].SetValue(lSyncTask1, int.Parse(ss), null);
+                                            var ss = le.Element(props[i].Name).Value;
+                                            if (props[i].PropertyType == typeof(int))
+                                                props[i].SetValue(lSyncTask1, int.Parse(ss), null);
                                             else
-                                                pros[i].SetValue(lSyncTask1, ss, null);
+                                                props[i].SetValue(lSyncTask1, ss, null);
                                         }
                                         else
                                         {
-                                            if (pros[i].PropertyType == typeof(int))
-                                                pros[i].SetValue(lSyncTask1, 0, null);
+                                            if (props[i].PropertyType == typeof(int))
+                                                props[i].SetValue(lSyncTask1, 0, null);
                                             else
-                                                pros[i].SetValue(lSyncTask1, "", null);
+                                                props[i].SetValue(lSyncTask1, "", null);
                                         }
                                     }
                                     aSyncSettings.SyncTasks.Add(lSyncTask1);
@@ -190,11 +190,11 @@ namespace EasyFileSync
         public static void GetSyncXElement(ref SyncTask aSyncTask, XElement xe)
         {
             XElement lSyncTask = new XElement(aSyncTask.GetType().Name);
-            Type tyep = aSyncTask.GetType();
-            PropertyInfo[] pros = tyep.GetProperties();
-            for (int i = 0; i < pros.Length; i++)
+            Type type = aSyncTask.GetType();
+            PropertyInfo[] props = type.GetProperties();
+            for (int i = 0; i < props.Length; i++)
             {
-                lSyncTask.Add(pros[i].Name);
+                lSyncTask.Add(props[i].Name);
             }
         }
 
@@ -228,14 +228,14 @@ namespace EasyFileSync
                     for (int i = 0; i < aSyncSettings.backupSqlDbTasks.Count; i++)
                     {
                         XElement lTask = new XElement("SyncTask");
-                        Type tyep = aSyncSettings.backupSqlDbTasks[i].GetType();
-                        PropertyInfo[] pros = tyep.GetProperties();
-                        for (int j = 0; j < pros.Length; j++)
+                        Type type = aSyncSettings.backupSqlDbTasks[i].GetType();
+                        PropertyInfo[] props = type.GetProperties();
+                        for (int j = 0; j < props.Length; j++)
                         {
                             // Element content comes from the property value, so int and string
                             // properties round-trip through ReadSettings. A null string value
                             // produces an empty element, which reads back as "".
-                            lTask.Add(new XElement(pros[j].Name, pros[j].GetValue(aSyncSettings.backupSqlDbTasks[i], null)));
+                            lTask.Add(new XElement(props[j].Name, props[j].GetValue(aSyncSettings.backupSqlDbTasks[i], null)));
                         }
                         lTasks.Add(lTask);
                     }
@@ -273,11 +273,11 @@ namespace EasyFileSync
                     for (int i = 0; i < aSyncSettings.SyncTasks.Count; i++)
                     {
                         XElement lTask = new XElement("SyncTask");
-                        Type tyep = aSyncSettings.SyncTasks[i].GetType();
-                        PropertyInfo[] pros = tyep.GetProperties();
-                        for (int j = 0; j < pros.Length; j++)
+                        Type type = aSyncSettings.SyncTasks[i].GetType();
+                        PropertyInfo[] props = type.GetProperties();
+                        for (int j = 0; j < props.Length; j++)
                         {
-                            lTask.Add(new XElement(pros[j].Name, pros[j].GetValue(aSyncSettings.SyncTasks[i], null)));
+                            lTask.Add(new XElement(props[j].Name, props[j].GetValue(aSyncSettings.SyncTasks[i], null)));
                         }
                         lTasks.Add(lTask);
                     }
@@ -296,27 +296,27 @@ namespace EasyFileSync
         }
 
         /// <summary>
-        /// Builds a new SyncTask by copying each public property. Indices in pros and pros2 pair up
+        /// Builds a new SyncTask by copying each public property. Indices in props and props2 pair up
         /// only because both arrays are taken from the task type. Int values go through ToString
         /// and int.Parse. A null int source cannot occur, but a null object value is passed through
         /// to string properties unchanged.
         /// </summary>
         public static SyncTask CopyTask(SyncTask aTask)
         {
-            Type tyep = aTask.GetType();
-            PropertyInfo[] pros = tyep.GetProperties();
+            Type type = aTask.GetType();
+            PropertyInfo[] props = type.GetProperties();
 
             SyncTask aSyncTask = new SyncTask();
-            Type tyep2 = aSyncTask.GetType();
-            PropertyInfo[] pros2 = tyep2.GetProperties();
+            Type type2 = aSyncTask.GetType();
+            PropertyInfo[] props2 = type2.GetProperties();
 
-            for (int i = 0; i < pros2.Length; i++)
+            for (int i = 0; i < props2.Length; i++)
             {
-                object val = pros[i].GetValue(aTask, null);
-                if (pros2[i].PropertyType == typeof(int))
-                    pros2[i].SetValue(aSyncTask, int.Parse(val.ToString()), null);
+                object val = props[i].GetValue(aTask, null);
+                if (props2[i].PropertyType == typeof(int))
+                    props2[i].SetValue(aSyncTask, int.Parse(val.ToString()), null);
                 else
-                    pros2[i].SetValue(aSyncTask, val, null);
+                    props2[i].SetValue(aSyncTask, val, null);
             }
             return aSyncTask;
         }

@@ -202,15 +202,15 @@ namespace EasyFileSync
                     period = 0;
                     txtModifiedDateSince.Text = "0";
                 }
-                int exludedCount = 0;
+                int excludedCount = 0;
                 if (txtExcludedFolders.Text.Trim().Length > 0)
                 {
                     // Counts the comma-separated entries after trimming, including empty ones. For
                     // example, "bin,build" gives 2 and "bin,,build" gives 3.
                     string[] lines = txtExcludedFolders.Text.Trim().Split(',');
-                    exludedCount = lines.Length;
+                    excludedCount = lines.Length;
                 }
-                aSyncTask.ExcludedFoldersNumber = exludedCount;
+                aSyncTask.ExcludedFoldersNumber = excludedCount;
                 
                 // Stored as "Y" or "N". On load, any value other than "Y" leaves the box
                 // unchecked.
@@ -290,13 +290,13 @@ namespace EasyFileSync
                     period = 0;
                     txtModifiedDateSince.Text = "0";
                 }
-                int exludedCount = 0;
+                int excludedCount = 0;
                 if (txtExcludedFolders.Text.Trim().Length > 0)
                 {
                     string[] lines = txtExcludedFolders.Text.Trim().Split(',');
-                    exludedCount = lines.Length;
+                    excludedCount = lines.Length;
                 }
-                aSyncTask.ExcludedFoldersNumber = exludedCount;
+                aSyncTask.ExcludedFoldersNumber = excludedCount;
 
                 aSyncTask.SinceLastDay = period;
                 aSyncTask.ExcludedFolders = txtExcludedFolders.Text.Trim();

@@ -211,13 +211,13 @@ namespace SmartFileNDbSync.Tests
                 Assert.Equal(5, list.Single(e => e.FileName == "old file.txt").size);
                 Assert.Equal('N', list.Single(e => e.FileName == "today.txt").isDir);
                 Assert.Equal(7, list.Single(e => e.FileName == "today.txt").size);
-                Assert.Equal(today, list.Single(e => e.FileName == "today.txt").LastTimeModifed);
+                Assert.Equal(today, list.Single(e => e.FileName == "today.txt").LastTimeModified);
                 Assert.Equal('Y', list.Single(e => e.FileName == "sub").isDir);
                 Assert.Equal(0, list.Single(e => e.FileName == "sub").size);
             }
             // Older entries: the Unix layout gives the day only, the DOS layout the minute.
-            Assert.Equal(old.Date, unix.Single(e => e.FileName == "old file.txt").LastTimeModifed);
-            Assert.Equal(old, dos.Single(e => e.FileName == "old file.txt").LastTimeModifed);
+            Assert.Equal(old.Date, unix.Single(e => e.FileName == "old file.txt").LastTimeModified);
+            Assert.Equal(old, dos.Single(e => e.FileName == "old file.txt").LastTimeModified);
             Assert.Empty(GlobalFunctions.ReadFileDirFromFtp(ftp.UnixUrl + "sub/", FtpServerFixture.UserName, FtpServerFixture.Password));
         }
 
