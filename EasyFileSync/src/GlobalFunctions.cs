@@ -825,11 +825,11 @@ namespace EasyFileSync
                             desexisted[i] = false;
                             newcpuRow["found"] = true;
 
-                            // Dividing the ticks by 10,000,000 turns them into whole seconds, so
+                            // Dividing the ticks by TicksPerSecond turns them into whole seconds, so
                             // differences smaller than a second count as equal. For example
                             // 12:00:00.3 and 12:00:00.9 are equal.
-                            fromTime = (finfo.LastWriteTime).Ticks/10000000;
-                            toTime = (arrDesFiles[i].LastWriteTime).Ticks/10000000;
+                            fromTime = finfo.LastWriteTime.Ticks / TimeSpan.TicksPerSecond;
+                            toTime = arrDesFiles[i].LastWriteTime.Ticks / TimeSpan.TicksPerSecond;
                             if (fromTime > toTime)
                             {
                                 newcpuRow["timeResult"] = 'G';

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using IxneLorWcfService;
+using SmartFileNDbSync;
 
 namespace EasyFileSync
 {
@@ -260,7 +261,7 @@ namespace EasyFileSync
                 else if (From2To1.Checked)
                     aSyncTask.Direction = 2;
                 else
-                    aSyncTask.Direction = 3;
+                    aSyncTask.Direction = SyncDirection.LeftRight_Both;
 
                 aSyncSettings.SyncTasks.Add(aSyncTask);
                 cbBoxTasks.Items.Add(aSyncTask.TaskName);
@@ -340,7 +341,7 @@ namespace EasyFileSync
                 else if (From2To1.Checked)
                     aSyncTask.Direction = 2;
                 else
-                    aSyncTask.Direction = 3;
+                    aSyncTask.Direction = SyncDirection.LeftRight_Both;
 
                 aSyncSettings.SyncTasks[taskIndex] = aSyncTask;
                 cbBoxTasks.Items[taskIndex] = aSyncTask.TaskName;
