@@ -132,7 +132,7 @@ namespace EasyFileSync
         /// </summary>
         private string logHeader()
         {
-            string header = "<!DOCTYPE HTML PUBLIC '-//W3C//DTD HTML 4.01 Transitional//EN'>\r\n"
+            return "<!DOCTYPE HTML PUBLIC '-//W3C//DTD HTML 4.01 Transitional//EN'>\r\n"
                 + "<html>\r\n  <head>\r\n    <base href='http://www.synctools.example/'>    \r\n    <title>Smart File and Db Sync</title> \r\n  </head>  \r\n"
                 + "<body style='text-align: left;'>\r\n"
                 + "<div style='font-size:16px; font-weight:bolder;' >  <a href='http://www.synctools.example/' > look more tools or more solution, please go to www.synctools.example </a> </div> <b> From:&nbsp</b> "
@@ -144,14 +144,12 @@ namespace EasyFileSync
                 + "<th style='width:80px;' >\r\nChanged\r\n</th>\r\n"
                 + "<th >\r\nSynced\r\n</th>\r\n"
                 + "</tr>\r\n";
-            return header;
         }
 
         private string logTableEnd()
         {
-            string tableEnd = "\r\n\r\n</table>    \r\n"
+            return "\r\n\r\n</table>    \r\n"
                 + "</body>\r\n</html>\r\n";
-            return tableEnd;
         }
 
         private void toolStripBtnSync_Click(object sender, EventArgs e)

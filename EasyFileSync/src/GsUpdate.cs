@@ -147,12 +147,10 @@ namespace EasyFileSync
                         updatingDirectory = updatingDirectory + "\\";
                     }
                     string updatingFileName = "";
-                    string retFileName = "";                    
                     int idx = downloadUrl.LastIndexOf('/');
                     string TempfileName = downloadUrl.Substring(idx + 1);
 
                     updatingFileName = updatingDirectory + TempfileName;
-                    retFileName = TempfileName;
                     if (!(Directory.Exists(updatingDirectory)))
                     {
                         Directory.CreateDirectory(updatingDirectory);
@@ -175,7 +173,7 @@ namespace EasyFileSync
                     webStream.Close();
                     webResponse.Close();
 
-                    rt = "suc:" + retFileName;                   
+                    rt = "suc:" + TempfileName;                   
                 }
                 else
                 {

@@ -8,7 +8,6 @@ using System.Runtime.Serialization.Json;
 using System.Threading;
 using System.Xml.Linq;
 using System.Reflection;
-using CompareFolders;
 
 namespace EasyFileSync
 {
@@ -204,8 +203,7 @@ namespace EasyFileSync
 
         public static T Deserialize<T>(string json_data)
         {
-            T deserialized = Activator.CreateInstance<T>();
-            return deserialized;
+            return Activator.CreateInstance<T>();
         }
 
         /// <summary>

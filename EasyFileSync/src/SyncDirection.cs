@@ -8,7 +8,3 @@ namespace SmartFileNDbSync
         public const int LeftRight_Both = 3;
     }
 }
-
-namespace CompareFolders
-{
-}
